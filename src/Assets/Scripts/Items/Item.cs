@@ -131,7 +131,7 @@ public class Item : MonoBehaviour
             }
         }
     }
-    public void Pickup(Person person, int intValue, bool repeat = false)
+    public void Pickup(Person person, int intValue = -1, bool repeat = false)
     {
         MeshRenderer modelRenderer = null;
         SkinnedMeshRenderer skinnedModelRend = null;

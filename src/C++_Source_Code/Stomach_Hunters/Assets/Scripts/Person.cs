@@ -1,4 +1,3 @@
-using UnityEngine.Rendering;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.UI;
