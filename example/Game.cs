@@ -56,13 +56,11 @@ public class Game
         {
             return;
         }
-        if (!shown.TryGetValue(label, out string before) || before != text.text)
+        string now = text.gameObject.activeInHierarchy ? text.text : "";
+        if (shown.TryGetValue(label, out string before) ? before != now : now != "")
         {
-            shown[label] = text.text;
-            if (before != null || text.text != "")
-            {
-                Print($"{label}: {text.text}");
-            }
+            shown[label] = now;
+            Print($"{label}: {now}");
         }
     }
 

@@ -294,6 +294,9 @@ public static class Scenes
         Box("Entrance Wall", level, new Vector3(0, 1.5f, -2), new Vector3(0.2f, 3, 2));
         Box("Entrance Wall", level, new Vector3(0, 1.5f, 2), new Vector3(0.2f, 3, 2));
         Box("End Wall", level, new Vector3(length, 1.5f, 0), new Vector3(0.2f, 3, HallHalfWidth * 2));
+        // The stairs between the floors: a wall across the hallway, passed on one side.
+        Box("Stairs Wall", level, new Vector3(5 * RoomWidth, 1.5f, -1), new Vector3(0.2f, 3, 4));
+        Box("Stairs Wall", level, new Vector3(8 * RoomWidth, 1.5f, 1), new Vector3(0.2f, 3, 4));
 
         GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();

@@ -20,6 +20,8 @@ namespace UnityEngine
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Collider> colliders = new List<Collider>();
+        internal static readonly List<Component> movers = new List<Component>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
         internal static int loadingDepth;
@@ -29,8 +31,14 @@ namespace UnityEngine
         // For the host: forgets every object, as a fresh start of the player.
         public static void Reset()
         {
+            foreach (GameObject gameObject in objects.ToArray())
+            {
+                DestroyNow(gameObject);
+            }
             objects.Clear();
             behaviours.Clear();
+            colliders.Clear();
+            movers.Clear();
             coroutines.Clear();
             destroyQueue.Clear();
             sceneLoads.Clear();
@@ -76,10 +84,13 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(coroutine => coroutine.done);
-            AI.NavMeshAgent.MoveAll(Time.deltaTime);
-            foreach (Animator animator in objects.ToArray().Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Animator>()).ToArray())
+            foreach (Component mover in movers.ToArray())
             {
-                animator.Evaluate(Time.deltaTime);
+                if (mover.IsAlive && mover.gameObject.activeInHierarchy)
+                {
+                    (mover as AI.NavMeshAgent)?.Move(Time.deltaTime);
+                    (mover as Animator)?.Evaluate(Time.deltaTime);
+                }
             }
             foreach (MonoBehaviour behaviour in current)
             {
@@ -158,7 +169,9 @@ namespace UnityEngine
                 gameObject.transform.parent?.children.Remove(gameObject.transform);
                 gameObject.destroyed = true;
                 objects.Remove(gameObject);
-                behaviours.RemoveAll(behaviour => behaviour.gameObject == null || ReferenceEquals(behaviour.gameObject, gameObject));
+                behaviours.RemoveAll(behaviour => behaviour.destroyed);
+                colliders.RemoveAll(collider => collider.destroyed);
+                movers.RemoveAll(mover => mover.destroyed);
                 coroutines.RemoveAll(coroutine => ReferenceEquals(coroutine.owner.gameObject, gameObject));
             }
             else if (obj is Component component)
@@ -166,6 +179,8 @@ namespace UnityEngine
                 component.destroyed = true;
                 component.gameObject.components.Remove(component);
                 behaviours.Remove(component as MonoBehaviour);
+                colliders.Remove(component as Collider);
+                movers.Remove(component);
             }
             else
             {

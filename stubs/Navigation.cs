@@ -1,7 +1,5 @@
 // Stand-in for Unity's navigation (UnityEngine.AI.NavMeshAgent, NavMeshObstacle): an enabled, unstopped agent
 // with a destination moves its transform straight towards it at its speed and turns to face where it goes.
-using System.Linq;
-
 namespace UnityEngine.AI
 {
     public enum NavMeshObstacleShape
@@ -41,18 +39,7 @@ namespace UnityEngine.AI
             velocity = Vector3.zero;
         }
 
-        internal static void MoveAll(float deltaTime)
-        {
-            foreach (NavMeshAgent agent in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<NavMeshAgent>()).ToArray())
-            {
-                if (agent.enabled)
-                {
-                    agent.Move(deltaTime);
-                }
-            }
-        }
-
-        void Move(float deltaTime)
+        internal void Move(float deltaTime)
         {
             if (!hasPath || isStopped || speed <= 0 || deltaTime <= 0)
             {

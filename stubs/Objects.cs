@@ -151,6 +151,14 @@ namespace UnityEngine
             {
                 Engine.behaviours.Add(behaviour);
             }
+            else if (component is Collider collider)
+            {
+                Engine.colliders.Add(collider);
+            }
+            else if (component is Animator || component is AI.NavMeshAgent)
+            {
+                Engine.movers.Add(component);
+            }
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();

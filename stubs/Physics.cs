@@ -53,22 +53,46 @@ namespace UnityEngine
         public bool isTrigger;
         public Vector3 center;
 
+        [System.NonSerialized] Rigidbody body;
+        [System.NonSerialized] int bodyVersion = -1;
+        [System.NonSerialized] Bounds cached;
+        [System.NonSerialized] int cachedVersion = -1;
+        [System.NonSerialized] Vector3 cachedCenter;
+        [System.NonSerialized] Vector3 cachedSize;
+
         public Rigidbody attachedRigidbody
         {
             get
             {
-                for (Transform current = transform; current != null; current = current.parent)
+                if (bodyVersion != Transform.hierarchyVersion)
                 {
-                    if (current.TryGetComponent(out Rigidbody body))
+                    bodyVersion = Transform.hierarchyVersion;
+                    body = null;
+                    for (Transform current = transform; current != null && body == null; current = current.parent)
                     {
-                        return body;
+                        body = current.GetComponent<Rigidbody>();
                     }
                 }
-                return null;
+                return body;
             }
         }
 
-        public Bounds bounds => BoxBounds(LocalSize);
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 size = LocalSize;
+                if (cachedVersion != transform.version || !cachedCenter.Equals(center) || !cachedSize.Equals(size))
+                {
+                    cached = BoxBounds(size);
+                    cachedVersion = transform.version;
+                    cachedCenter = center;
+                    cachedSize = size;
+                }
+                return cached;
+            }
+        }
+
         protected abstract Vector3 LocalSize { get; }
 
         protected Bounds BoxBounds(Vector3 size)
@@ -109,12 +133,37 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1;
-        public bool isKinematic;
         public bool useGravity = true;
-        public Vector3 linearVelocity;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
+        [SerializeField] internal bool kinematic;
+        [SerializeField] internal Vector3 velocity;
         [System.NonSerialized] internal HashSet<Collider> contacts = new HashSet<Collider>();
+        [System.NonSerialized] internal int restingSteps;
+        [System.NonSerialized] internal int sleptAt;
+
+        public bool isKinematic
+        {
+            get => kinematic;
+            set
+            {
+                kinematic = value;
+                restingSteps = 0;
+            }
+        }
+
+        public Vector3 linearVelocity
+        {
+            get => velocity;
+            set
+            {
+                velocity = value;
+                restingSteps = 0;
+            }
+        }
+
+        // A body that has lain still on something for a while sleeps, as in Unity, until it is moved.
+        internal bool Sleeping => restingSteps > 10;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -148,18 +197,11 @@ namespace UnityEngine
 
         internal static IEnumerable<Collider> Colliders(int layerMask)
         {
-            foreach (GameObject gameObject in Engine.objects)
+            foreach (Collider collider in Engine.colliders)
             {
-                if ((layerMask & (1 << gameObject.layer)) == 0 || !gameObject.activeInHierarchy)
+                if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0 && collider.gameObject.activeInHierarchy)
                 {
-                    continue;
-                }
-                foreach (Component component in gameObject.components)
-                {
-                    if (component is Collider collider && collider.enabled)
-                    {
-                        yield return collider;
-                    }
+                    yield return collider;
                 }
             }
         }
@@ -268,25 +310,38 @@ namespace UnityEngine
                 return;
             }
             List<Collider> all = Colliders(~0).Where(collider => !collider.isTrigger).ToList();
-            Dictionary<Collider, Rigidbody> owners = all.ToDictionary(collider => collider, collider => collider.attachedRigidbody);
-            foreach (GameObject gameObject in Engine.objects.ToArray())
+            Dictionary<Rigidbody, List<Collider>> bodies = new Dictionary<Rigidbody, List<Collider>>();
+            foreach (Collider collider in all)
             {
-                if (!gameObject.activeInHierarchy || !gameObject.TryGetComponent(out Rigidbody body) || body.isKinematic)
+                Rigidbody body = collider.attachedRigidbody;
+                if (body != null && !body.isKinematic && body.gameObject.activeInHierarchy)
+                {
+                    if (!bodies.TryGetValue(body, out List<Collider> own))
+                    {
+                        bodies[body] = own = new List<Collider>();
+                    }
+                    own.Add(collider);
+                }
+            }
+            foreach (KeyValuePair<Rigidbody, List<Collider>> pair in bodies)
+            {
+                Rigidbody body = pair.Key;
+                if (body.Sleeping && body.transform.version == body.sleptAt)
                 {
                     continue;
                 }
-                Collider[] own = all.Where(collider => owners[collider] == body).ToArray();
                 if (body.useGravity)
                 {
-                    body.linearVelocity += gravity * deltaTime;
+                    body.velocity += gravity * deltaTime;
                 }
-                body.transform.position += body.linearVelocity * deltaTime;
+                body.transform.position += body.velocity * deltaTime;
                 HashSet<Collider> contacts = new HashSet<Collider>();
-                foreach (Collider self in own)
+                bool grounded = false;
+                foreach (Collider self in pair.Value)
                 {
                     foreach (Collider other in all)
                     {
-                        if (owners[other] == body || !other.enabled)
+                        if (other.attachedRigidbody == body || !other.enabled)
                         {
                             continue;
                         }
@@ -297,15 +352,23 @@ namespace UnityEngine
                             continue;
                         }
                         contacts.Add(other);
-                        PushOut(body, a, b);
+                        Rigidbody otherBody = other.attachedRigidbody;
+                        if (otherBody != null)
+                        {
+                            otherBody.restingSteps = 0;
+                        }
+                        grounded |= PushOut(body, a, b);
                     }
                 }
+                int resting = body.restingSteps;
+                body.restingSteps = grounded && body.velocity.magnitude < 0.05f ? resting + 1 : 0;
+                body.sleptAt = body.transform.version;
                 foreach (Collider other in contacts)
                 {
                     if (!body.contacts.Contains(other))
                     {
                         Collision collision = new Collision { collider = other };
-                        foreach (MonoBehaviour behaviour in gameObject.components.OfType<MonoBehaviour>().ToArray())
+                        foreach (MonoBehaviour behaviour in body.gameObject.components.OfType<MonoBehaviour>().ToArray())
                         {
                             if (behaviour.onCollisionEnter != null && behaviour.isActiveAndEnabled)
                             {
@@ -318,7 +381,7 @@ namespace UnityEngine
             }
         }
 
-        static void PushOut(Rigidbody body, Bounds a, Bounds b)
+        static bool PushOut(Rigidbody body, Bounds a, Bounds b)
         {
             int axis = -1;
             float push = 0;
@@ -336,7 +399,7 @@ namespace UnityEngine
             Vector3 offset = Vector3.zero;
             offset[axis] = push;
             body.transform.position += offset;
-            Vector3 velocity = body.linearVelocity;
+            Vector3 velocity = body.velocity;
             if (velocity[axis] * push < 0)
             {
                 velocity[axis] = 0;
@@ -347,7 +410,8 @@ namespace UnityEngine
                 velocity.x *= friction;
                 velocity.z *= friction;
             }
-            body.linearVelocity = velocity;
+            body.velocity = velocity;
+            return axis == 1 && push > 0;
         }
     }
 }

@@ -8,9 +8,81 @@ namespace UnityEngine
     {
         [System.NonSerialized] internal readonly List<Transform> children = new List<Transform>();
         [System.NonSerialized] Transform parentTransform;
-        public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
+        [System.NonSerialized] Vector3 localPositionValue;
+        [System.NonSerialized] Quaternion localRotationValue = Quaternion.identity;
+        [System.NonSerialized] Vector3 localScaleValue = Vector3.one;
+        [System.NonSerialized] bool dirty = true;
+        [System.NonSerialized] Vector3 worldPosition;
+        [System.NonSerialized] Quaternion worldRotation;
+        [System.NonSerialized] Vector3 worldScale;
+        [System.NonSerialized] internal int version;
+        [System.NonSerialized] internal static int hierarchyVersion;
+
+        void Changed()
+        {
+            version++;
+            if (dirty)
+            {
+                return;
+            }
+            dirty = true;
+            foreach (Transform child in children)
+            {
+                child.Changed();
+            }
+        }
+
+        void Refresh()
+        {
+            if (!dirty)
+            {
+                return;
+            }
+            if (parentTransform == null)
+            {
+                worldPosition = localPositionValue;
+                worldRotation = localRotationValue;
+                worldScale = localScaleValue;
+            }
+            else
+            {
+                parentTransform.Refresh();
+                worldPosition = parentTransform.worldPosition + parentTransform.worldRotation * Vector3.Scale(parentTransform.worldScale, localPositionValue);
+                worldRotation = parentTransform.worldRotation * localRotationValue;
+                worldScale = Vector3.Scale(parentTransform.worldScale, localScaleValue);
+            }
+            dirty = false;
+        }
+
+        public Vector3 localPosition
+        {
+            get => localPositionValue;
+            set
+            {
+                localPositionValue = value;
+                Changed();
+            }
+        }
+
+        public Quaternion localRotation
+        {
+            get => localRotationValue;
+            set
+            {
+                localRotationValue = value;
+                Changed();
+            }
+        }
+
+        public Vector3 localScale
+        {
+            get => localScaleValue;
+            set
+            {
+                localScaleValue = value;
+                Changed();
+            }
+        }
 
         public Transform parent
         {
@@ -20,16 +92,18 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
-            Vector3 worldPosition = position;
-            Quaternion worldRotation = rotation;
+            Vector3 position = this.position;
+            Quaternion rotation = this.rotation;
             bool wasActive = gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
+            hierarchyVersion++;
+            Changed();
             if (worldPositionStays)
             {
-                position = worldPosition;
-                rotation = worldRotation;
+                this.position = position;
+                this.rotation = rotation;
             }
             if (!wasActive && gameObject.activeInHierarchy)
             {
@@ -45,17 +119,32 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
-        public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
+        public Vector3 lossyScale
+        {
+            get
+            {
+                Refresh();
+                return worldScale;
+            }
+        }
 
         public Vector3 position
         {
-            get => parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition);
+            get
+            {
+                Refresh();
+                return worldPosition;
+            }
             set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
         }
 
         public Quaternion rotation
         {
-            get => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
+            get
+            {
+                Refresh();
+                return worldRotation;
+            }
             set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
