@@ -107,10 +107,24 @@ public class Game
                 joystick.Vertical = 0;
                 break;
             default:
-                string axis = string.Join(" ", words.Take(words.Length - 2));
-                Input.SetAxis(axis, Number(words[words.Length - 2]));
+                // AXIS VALUE [AXIS VALUE ...] SECONDS: holds the axes together, then lets them go.
+                List<string> held = new List<string>();
+                string axis = "";
+                foreach (string word in words.Take(words.Length - 1))
+                {
+                    if (float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                    {
+                        Input.SetAxis(axis, value);
+                        held.Add(axis);
+                        axis = "";
+                    }
+                    else
+                    {
+                        axis = axis == "" ? word : axis + " " + word;
+                    }
+                }
                 Wait(Number(words[words.Length - 1]));
-                Input.SetAxis(axis, 0);
+                held.ForEach(name => Input.SetAxis(name, 0));
                 break;
         }
     }

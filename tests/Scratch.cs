@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -9,20 +8,20 @@ public class Scratch
     readonly ITestOutputHelper log;
     public Scratch(ITestOutputHelper log) { this.log = log; }
 
-    static object F(object o, string name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
     [Fact]
     public void Debug()
     {
-        Environment.SetEnvironmentVariable("STOMACH_HUNTERS_DATA", "/tmp/shscratch");
-        Game game = new Game(1);
-        game.Command("click LoadSceneClick 1");
-        game.Wait(40);
-        Person p = Game.Player;
-        log.WriteLine($"state {p.state} controlsDisable {F(p, "controlsDisable")} idle {F(p, "idleTimer")} gameplay active {GameManager.userInterfaceData.gameplayText.gameObject.activeInHierarchy} '{GameManager.userInterfaceData.gameplayText.text}' pause {Game.Manager.pause}");
-        Input.SetAxis("MoveZ", 1);
-        game.Frame(); game.Frame();
-        log.WriteLine($"state {p.state} controlsDisable {F(p, "controlsDisable")} move {F(p, "inputMove")} gameplay active {GameManager.userInterfaceData.gameplayText.gameObject.activeInHierarchy} '{GameManager.userInterfaceData.gameplayText.text}' struggleTimer {F(p,"struggleTimer")}");
+        Game game = Play.Round(1);
+        game.Wait(1.5f);
+        Person player = Play.Player;
+        Item key0 = Play.Lying(Item.ItemType.Key); Play.Approach(game, key0); game.Command("Interact 1 0.1"); Item key = Play.Lying(Item.ItemType.Paper);
+        Play.Approach(game, key);
+        Transform view = player.body.view;
+        log.WriteLine($"key {key.name} at {key.transform.position} bounds {key.GetComponent<Collider>().bounds.center} {key.GetComponent<Collider>().bounds.size} active {key.gameObject.activeInHierarchy}");
+        log.WriteLine($"player {player.transform.position} view {view.position} fwd {view.forward} head {player.body.headTransform.localEulerAngles} neck {player.body.headTransform.parent.localEulerAngles} inputRotate {Play.Field<Vector2>(player, "inputRotate")}");
+        bool hit = Physics.SphereCast(view.position - view.forward * 1.01f, 1, view.forward, out RaycastHit h, 1.95f, 128);
+        game.Command("Interact 1 0.1"); log.WriteLine($"hands {player.inventory[0]} {player.inventory[1]} itemInRange {player.itemInRange} interactable {key.interactable}");
+        log.WriteLine($"hit {hit} {(hit ? h.collider.name + " " + h.point : "")} inRange {player.itemInRange}");
         foreach (string line in game.output) log.WriteLine(line);
     }
 }

@@ -1,0 +1,118 @@
+// One test for each job in shared/JOBS.md, played through the example's scenes and commands.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class JobTests
+{
+    [Fact]
+    public void J01_BootLoadsTheSaveAndShowsTheMenu()
+    {
+        Play.Start(1, false, "sensitivity=80", "predator_2_cleared_amount=3");
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(80, GameManager.sensitivityLook);
+        Assert.Equal(4, GameManager.userInterfaceData.lookSensitivity.value);
+        Assert.Equal(3, Game.Manager.gameProgress[2].cleared);
+        Assert.Equal(5, Game.Manager.gameProgress.Count);
+        Assert.False(Game.Manager.canvasScreenSpace.gameObject.activeSelf);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J02_StartingARoundBuildsTheSchoolAndSpawnsPeople()
+    {
+        Game game = Play.Round();
+        Assert.True(Play.Shown(game, "screen: Loading"));
+        Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        SceneData scene = Play.Scene;
+        Assert.True(scene.roomsLocked[Item.ItemIndex.Entrance].locked);
+        Assert.Equal(5 + 4, scene.roomsLocked.Count(room => room.Key != Item.ItemIndex.Null && !room.Value.locked));
+        Item openDoor = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).First(item => item.itemtype == Item.ItemType.Door && !scene.roomsLocked[item.itemIndex].locked);
+        Assert.False(openDoor.interactable);
+        Assert.Contains(Object.FindObjectsByType<Item>(FindObjectsSortMode.None), item => item.itemtype == Item.ItemType.Key && item.inroomIndex == Item.ItemIndex.PrincipleOffice);
+        Assert.Contains(Object.FindObjectsByType<Item>(FindObjectsSortMode.None), item => item.name == "Crumbled Paper");
+        Assert.True(Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Count(item => item.itemtype == Item.ItemType.Food) >= 4);
+        Assert.Single(scene.predators);
+        Assert.Equal(7, scene.preys.Count);
+        Assert.True(Play.Player.player);
+        Assert.True(GameManager.userInterfaceData.game.gameObject.activeInHierarchy);
+        Assert.True(Game.Manager.start);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J03_ThePlayerWalksRunsCrouchesAndTurns()
+    {
+        Game game = Play.Round(1);
+        game.Wait(1);
+        Person player = Play.Player;
+        Play.Place(player, new Vector3(44, 0, -2), new Vector3(60, 0, -2));
+        game.Command("Mouse X 1 1.5");
+        Assert.InRange(player.transform.eulerAngles.y, 175, 185);
+        game.Command("Mouse X -1 1.5");
+        Assert.InRange(player.transform.eulerAngles.y, 85, 95);
+        float Moved(string command)
+        {
+            float x = player.transform.position.x;
+            game.Command(command);
+            return player.transform.position.x - x;
+        }
+        float walk = Moved("MoveZ 1 1");
+        Assert.InRange(walk, 2.5f, 3.2f);
+        Assert.InRange(Moved("MoveZ 1 Run 1 1"), walk * 1.5f, walk * 2);
+        game.Command("Crouch 1 0.1");
+        Assert.True(player.IsCrouchActive);
+        Assert.InRange(Moved("MoveZ 1 1"), walk * 0.4f, walk * 0.7f);
+        Assert.InRange(Moved("joystick 0 0 1 1"), walk * 0.4f, walk * 0.7f);
+        Assert.InRange(player.transform.position.y, -0.05f, 0.05f);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J03_TouchButtonsCrouchAndShowTheirState()
+    {
+        Game game = Play.Start(1, true);
+        game.Command("click LoadSceneClick 1");
+        game.Wait(1.5f);
+        Assert.True(GameManager.joystick[0].transform.parent.gameObject.activeInHierarchy);
+        game.Command("click TouchButtonAction 0");
+        game.Wait(0.1f);
+        Assert.True(Play.Player.IsCrouchActive);
+        Assert.Equal(Game.Manager.colorSelected, GameManager.userInterfaceData.touchButton[1].color);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J04_HandsPickUpSwitchAndDrop()
+    {
+        Game game = Play.Round(1);
+        game.Wait(1.5f);
+        Person player = Play.Player;
+        Item key = Play.Lying(Item.ItemType.Key);
+        Play.Approach(game, key);
+        Assert.True(Play.Shown(game, "prompt: [F]: Pick up"));
+        game.Command("Interact 1 0.1");
+        Assert.Same(key, player.inventory[0]);
+        Assert.True(Play.Shown(game, "hand 0: " + key.name));
+        Assert.Same(key.image[0], GameManager.userInterfaceData.itemUIImage[0].sprite);
+        Item paper = Play.Lying(Item.ItemType.Paper);
+        Play.Approach(game, paper);
+        game.Command("Interact 1 0.1");
+        Assert.Same(paper, player.inventory[1]);
+        Assert.True(Play.Shown(game, "hand 1: Crumbled Paper"));
+        game.Command("Toggle 1 0.1");
+        Assert.Equal(1, player.inventorySelection);
+        Play.Approach(game, Play.Door(key.itemIndex));
+        Assert.True(Play.Shown(game, "prompt: [Q]: Switch"));
+        game.Command("Mouse Y 1 1");
+        game.Command("Interact 1 0.1");
+        game.Wait(1);
+        Assert.Null(player.inventory[1]);
+        Assert.True(paper.interactable);
+        Assert.InRange(paper.transform.position.y, 0, 0.3f);
+        game.Command("click InventoryButtonSelect 0");
+        Assert.Equal(0, player.inventorySelection);
+        Assert.Equal(0, Engine.errors);
+    }
+}
