@@ -115,4 +115,58 @@ public class JobTests
         Assert.Equal(0, player.inventorySelection);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J05_TheMatchingKeyOpensItsDoorAndEnoughDoorsBringTheExitKey()
+    {
+        Game game = Play.Round(1);
+        game.Wait(1.5f);
+        Person player = Play.Player;
+        Item key = Play.UsefulKeys()[0];
+        Assert.Equal(new Color(0.4f, 0, 0.65f), Play.Tint(key));
+        Play.Approach(game, key);
+        game.Command("Interact 1 0.1");
+        Item other = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).First(item => item.itemtype == Item.ItemType.Door && item.itemIndex != key.itemIndex && Play.Scene.roomsLocked[item.itemIndex].locked);
+        Play.Approach(game, other);
+        game.Command("Interact 1 0.04");
+        Assert.NotEqual(0, other.transform.GetChild(0).GetChild(1).localEulerAngles.y);
+        Assert.True(Play.Scene.roomsLocked[other.itemIndex].locked);
+        Item door = Play.Door(key.itemIndex);
+        Play.Approach(game, door);
+        Assert.True(Play.Shown(game, "prompt: [F]: Unlock door"));
+        game.Command("Interact 1 0.1");
+        game.Wait(1.5f);
+        Assert.False(Play.Scene.roomsLocked[key.itemIndex].locked);
+        Assert.False(door.interactable);
+        Assert.InRange(Quaternion.Angle(door.transform.rotation, Quaternion.Euler(270, 0, 0)), 80, 90);
+        Assert.Equal(0f, (float)Play.Field<System.Collections.Generic.Dictionary<string, object>>(key.GetComponent<Renderer>().material, "values")["_Color_Blend"]);
+        Item exitKey = Play.Field<Item>(Play.Scene, "keyExit");
+        Assert.False(exitKey.gameObject.activeSelf);
+        while (Play.Scene.doorsUnlocked < Play.Scene.doorsToUnlockForKey)
+        {
+            Play.Unlock(game, Play.UsefulKeys()[0]);
+        }
+        Assert.True(exitKey.gameObject.activeInHierarchy);
+        Assert.True(Play.Scene.roomsLocked[exitKey.inroomIndex].locked);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J06_ReachingTheFinishEscapesRecordsProgressAndSaves()
+    {
+        Game game = Play.Round(1);
+        game.Wait(1.5f);
+        Play.OpenExit(game);
+        Assert.False(Play.Scene.roomsLocked[Item.ItemIndex.Entrance].locked);
+        Play.Place(Play.Player, new Vector3(1, 0, 0), new Vector3(-5, 0, 0));
+        game.Command("MoveZ 1 1.5");
+        Assert.True(Play.Shown(game, "screen: You Have Escaped"));
+        game.Wait(5);
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Equal(1, Game.Manager.gameProgress[1].cleared);
+        string[] save = File.ReadAllLines(Play.SaveFile);
+        Assert.Contains("predator_1_cleared_amount=1", save);
+        Assert.Contains("predator_1_cleared_by_some_student=True", save);
+        Assert.Equal(0, Engine.errors);
+    }
 }

@@ -108,4 +108,34 @@ static class Play
 
     public static Item Lying(Item.ItemType type) => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None)
         .First(item => item.itemtype == type && item.holder == null && item.inroomIndex == Item.ItemIndex.Null && item.transform.position.y < 0.3f && Mathf.Abs(item.transform.position.z) < 2.7f);
+
+    // Keys of locked rooms that lie where a player can walk: in the hallway or in an open room.
+    public static Item[] UsefulKeys() => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None)
+        .Where(item => item.itemtype == Item.ItemType.Key && item.holder == null && Scene.roomsLocked[item.itemIndex].locked
+            && !Scene.roomsLocked[item.inroomIndex].locked && item.transform.position.y < 0.3f).ToArray();
+
+    // Fetches the key of a locked room and unlocks its door with it.
+    public static Item.ItemIndex Unlock(Game game, Item key)
+    {
+        Approach(game, key);
+        game.Command("Interact 1 0.1");
+        Approach(game, Door(key.itemIndex));
+        game.Command("Interact 1 0.1");
+        game.Wait(1.5f);
+        return key.itemIndex;
+    }
+
+    public static Color Tint(Item item) => (Color)Field<System.Collections.Generic.Dictionary<string, object>>(item.GetComponent<Renderer>().material, "values")["_Color"];
+
+    // Unlocks doors until the exit key can be reached, then takes it and unlocks the Entrance.
+    public static void OpenExit(Game game)
+    {
+        Item exitKey = Field<Item>(Scene, "keyExit");
+        while (!exitKey.gameObject.activeInHierarchy || Scene.roomsLocked[exitKey.inroomIndex].locked)
+        {
+            Item[] keys = UsefulKeys();
+            Unlock(game, keys.FirstOrDefault(key => key.itemIndex == exitKey.inroomIndex) ?? keys[0]);
+        }
+        Unlock(game, exitKey);
+    }
 }
