@@ -169,4 +169,28 @@ public class JobTests
         Assert.Contains("predator_1_cleared_by_some_student=True", save);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J07_APredatorIdlesPatrolsSeesChasesAndSwallows()
+    {
+        Game game = Play.Round(1);
+        Person predator = Play.Predator;
+        Person player = Play.Player;
+        System.Collections.Generic.HashSet<Person.State> seen = new System.Collections.Generic.HashSet<Person.State>();
+        bool patrolledPaths = false;
+        bool foundYou = false;
+        for (int frame = 0; frame < 90 / Engine.step && player.state != Person.State.Trapped; frame++)
+        {
+            game.Frame();
+            seen.Add(predator.state);
+            patrolledPaths |= predator.state == Person.State.Patrol && predator.patrolPathsDestination.Count > 0;
+            foundYou |= predator.personData.person == player && Play.Field<float>(predator, "effectCallTimer") > 0;
+        }
+        Assert.Equal(new[] { Person.State.Idle, Person.State.Patrol, Person.State.Chase }, seen.OrderBy(state => state));
+        Assert.True(patrolledPaths);
+        Assert.True(foundYou);
+        Assert.Equal(Person.State.Trapped, player.state);
+        Assert.Contains(player.gameObject, predator.body.belly.contains);
+        Assert.Equal(0, Engine.errors);
+    }
 }
