@@ -193,4 +193,37 @@ public class JobTests
         Assert.Contains(player.gameObject, predator.body.belly.contains);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J08_TheEatenPlayerStrugglesAndIsThrownUpOrDigested()
+    {
+        Game game = Play.Round(1);
+        Play.Caught(game);
+        Person predator = Play.Predator;
+        Assert.True(GameManager.userInterfaceData.itemUIImage2[0].gameObject.activeInHierarchy);
+        game.Wait(8.5f);
+        Input.SetAxis("Interact", 1);
+        bool upset = false;
+        while (Play.Player.state == Person.State.Trapped && Time.time < 300)
+        {
+            game.Frame();
+            upset |= predator.body.belly.gurgleActive;
+        }
+        Input.SetAxis("Interact", 0);
+        Assert.True(Play.Shown(game, "prompt: [F]: Struggle"));
+        Assert.True(upset);
+        if (Play.Player.state == Person.State.Dead)
+        {
+            game.Wait(2);
+            game.Command("Interact 1 0.1");
+            game.Wait(1);
+            Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        }
+        else
+        {
+            Assert.DoesNotContain(Play.Player.gameObject, predator.body.belly.contains);
+            Assert.True(Play.Player.GetComponent<Collider>().enabled);
+        }
+        Assert.Equal(0, Engine.errors);
+    }
 }

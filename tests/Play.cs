@@ -138,4 +138,14 @@ static class Play
         }
         Unlock(game, exitKey);
     }
+
+    // Lets the round run until the predator has caught the player.
+    public static void Caught(Game game)
+    {
+        for (int frame = 0; frame < 120 / Engine.step && Player.state != Person.State.Trapped; frame++)
+        {
+            game.Frame();
+        }
+        Assert.Equal(Person.State.Trapped, Player.state);
+    }
 }

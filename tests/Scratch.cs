@@ -11,14 +11,22 @@ public class Scratch
     [Fact]
     public void Debug()
     {
+        string all = "";
+        Engine.logged += (m, e) => all += m + "\n";
         Game game = Play.Round(1);
+        Play.Caught(game);
         Person predator = Play.Predator;
-        Person player = Play.Player;
-        for (int i = 0; i < 60; i++)
+        game.Wait(8.5f);
+        Input.SetAxis("Interact", 1);
+        while (Play.Player.state == Person.State.Trapped && Time.time < 300)
         {
-            game.Wait(1);
-            log.WriteLine($"{i} pred {predator.state} at {predator.transform.position} fwd {predator.transform.forward} headfwd {predator.body.headTransform.forward} sightTimer {Play.Field<float>(predator, "sightTimer")} idle {Play.Field<float>(predator, "idleTimer")} dest {Play.Field<Vector3>(predator, "positionDestination")} paths {predator.patrolPathsDestination.Count} target {predator.personData.person}");
+            game.Frame();
+            if (Time.time > 61.3f && Time.time < 62.2f) log.WriteLine($"{Time.time:F2} '{GameManager.userInterfaceData.gameplayText.text}' {GameManager.userInterfaceData.gameplayText.gameObject.activeSelf} parent {GameManager.userInterfaceData.gameplayText.transform.parent.gameObject.activeInHierarchy} vib {predator.vibarateActive} cd {Play.Field<bool>(Play.Player, "controlsDisable")} held {Play.Field<Person.InputsExtra>(Play.Player, "interact").held} pause {Game.Manager.pause}");
         }
+        Input.SetAxis("Interact", 0);
+        log.WriteLine($"state {Play.Player.state} t {Time.time}");
+        game.Wait(6);
         foreach (string line in game.output) log.WriteLine(line);
+        log.WriteLine(all);
     }
 }
