@@ -226,4 +226,35 @@ public class JobTests
         }
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J09_APredatorDigestsGainsWeightAndVomitsKeysAndBones()
+    {
+        Game game = Play.Round(2);
+        game.Wait(1.5f);
+        Item key = Play.Lying(Item.ItemType.Key);
+        Play.Approach(game, key);
+        game.Command("Interact 1 0.1");
+        Play.Caught(game);
+        Person predator = Play.Predator;
+        Person.Body.Belly belly = predator.body.belly;
+        Assert.Contains(key.gameObject, belly.contains);
+        Assert.Equal(Play.Player.body.capacity + key.capacity, belly.capacityCurrent);
+        Assert.True(belly.digestTimer > 0);
+        SkinnedMeshRenderer model = predator.transform.GetChild(0).GetComponent<SkinnedMeshRenderer>();
+        float hunger = belly.hungerTimer;
+        bool digesting = false;
+        while (!key.interactable && Time.time < 400)
+        {
+            game.Frame();
+            digesting |= belly.digest && belly.digestEffect.isPlaying;
+        }
+        Assert.True(digesting);
+        Assert.Equal(Person.State.Dead, Play.Player.state);
+        Assert.True(model.GetBlendShapeWeight(model.sharedMesh.GetBlendShapeIndex("Good_Fat")) > 0);
+        Assert.True(belly.hungerTimer > hunger);
+        Assert.Equal(-1, belly.process);
+        Assert.DoesNotContain(key.gameObject, belly.contains);
+        Assert.Equal(0, Engine.errors);
+    }
 }

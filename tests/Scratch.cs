@@ -11,22 +11,19 @@ public class Scratch
     [Fact]
     public void Debug()
     {
-        string all = "";
-        Engine.logged += (m, e) => all += m + "\n";
-        Game game = Play.Round(1);
-        Play.Caught(game);
-        Person predator = Play.Predator;
-        game.Wait(8.5f);
-        Input.SetAxis("Interact", 1);
-        while (Play.Player.state == Person.State.Trapped && Time.time < 300)
+        for (int seed = 1; seed <= 12; seed++)
         {
-            game.Frame();
-            if (Time.time > 61.3f && Time.time < 62.2f) log.WriteLine($"{Time.time:F2} '{GameManager.userInterfaceData.gameplayText.text}' {GameManager.userInterfaceData.gameplayText.gameObject.activeSelf} parent {GameManager.userInterfaceData.gameplayText.transform.parent.gameObject.activeInHierarchy} vib {predator.vibarateActive} cd {Play.Field<bool>(Play.Player, "controlsDisable")} held {Play.Field<Person.InputsExtra>(Play.Player, "interact").held} pause {Game.Manager.pause}");
+            Game game = Play.Round(seed);
+            game.Wait(1.5f);
+            Item key = Play.Lying(Item.ItemType.Key);
+            Play.Approach(game, key);
+            game.Command("Interact 1 0.1");
+            if (Play.Player.inventory[0] != key) { log.WriteLine($"seed {seed} no key"); continue; }
+            for (int frame = 0; frame < 120 / Engine.step && Play.Player.state != Person.State.Trapped; frame++) game.Frame();
+            if (Play.Player.state != Person.State.Trapped) { log.WriteLine($"seed {seed} not caught"); continue; }
+            float caught = Time.time;
+            while (!key.interactable && Time.time < 400 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1) game.Frame();
+            log.WriteLine($"seed {seed} caught {caught:F0} key out {key.interactable} at {Time.time:F0} errors {Engine.errors}");
         }
-        Input.SetAxis("Interact", 0);
-        log.WriteLine($"state {Play.Player.state} t {Time.time}");
-        game.Wait(6);
-        foreach (string line in game.output) log.WriteLine(line);
-        log.WriteLine(all);
     }
 }
