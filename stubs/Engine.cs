@@ -47,6 +47,7 @@ namespace UnityEngine
             activeScene = -1;
             frame = 0;
             errors = 0;
+            step = 0.02f;
             Time.timeScale = 1;
             Time.time = 0;
             Time.realtime = 0;

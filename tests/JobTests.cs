@@ -257,4 +257,67 @@ public class JobTests
         Assert.DoesNotContain(key.gameObject, belly.contains);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J10_APlayerWithABellyEatsAStudentAndFoodAndRubsTheBelly()
+    {
+        Game game = Play.Round(1, "playerIndex 1", "predatorIndex 3");
+        Person player = Play.Player;
+        Assert.Equal(Person.PersonName.Bella, player.personName);
+        Assert.True(Play.Shown(game, "stomach: 100%"));
+        Play.Survive(game, () => player.body.belly.CanEat && !player.personData.IsSpotted);
+        Assert.True(Play.Shown(game, "stomach: 50%"));
+        game.Command("Toggle 1 0.1");
+        game.Wait(0.2f);
+        game.Command("Toggle 1 0.1");
+        Assert.Equal(2, player.inventorySelection);
+        Person student = Play.Scene.preys.Where(prey => !prey.player && prey.IsActiveInPlay && !prey.predator).OrderBy(prey => Vector3.Distance(prey.transform.position, player.transform.position)).First();
+        Play.Place(player, student.transform.position + student.transform.forward * 1.2f, student.transform.position);
+        game.Command("Interact 1 0.1");
+        game.Wait(5);
+        Assert.Contains(student.gameObject, player.body.belly.contains);
+        Item apple = Play.Lying(Item.ItemType.Food);
+        Play.Approach(game, apple);
+        game.Command("Interact 1 0.1");
+        Assert.Same(apple, player.inventory[1]);
+        game.Wait(0.3f);
+        Assert.True(Play.Shown(game, "prompt: [F]: Eat"));
+        game.Command("Interact 1 0.1");
+        game.Wait(3);
+        Assert.Contains(apple.gameObject, player.body.belly.contains);
+        game.Command("Interact 1 1");
+        Assert.True(Play.Shown(game, "prompt: [F]: Rub belly"));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void J11_PauseStopsTimeShowsTipsAndSettingsAndReturnsToTheMenu()
+    {
+        Game game = Play.Round(1);
+        game.Wait(1.5f);
+        game.Command("Menu 1 0.1");
+        Assert.True(Game.Manager.pause);
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(GameManager.userInterfaceData.gamePaused.activeSelf);
+        Assert.False(GameManager.userInterfaceData.game.gameObject.activeSelf);
+        TMPro.TextMeshProUGUI counter = GameManager.userInterfaceData.tipText.transform.parent.parent.GetChild(1).GetChild(0).GetComponent<TMPro.TextMeshProUGUI>();
+        Assert.Equal("1 / 14", counter.text);
+        Assert.True(Play.Shown(game, "tip: " + GameManager.Tips.tip[0]));
+        game.Command("click TipsUpdate");
+        Assert.Equal("2 / 14", counter.text);
+        game.Command("click SensitivityAdjust 4");
+        float time = Time.time;
+        Vector3 position = Play.Player.transform.position;
+        game.Command("MoveZ 1 1");
+        Assert.Equal(time, Time.time);
+        Assert.Equal(position, Play.Player.transform.position);
+        game.Command("Menu 1 0.1");
+        Assert.False(Game.Manager.pause);
+        Assert.Equal(1, Time.timeScale);
+        game.Command("click MainMenuReturn");
+        game.Wait(0.5f);
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Contains("sensitivity=80", File.ReadAllLines(Play.SaveFile));
+        Assert.Equal(0, Engine.errors);
+    }
 }

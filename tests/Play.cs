@@ -107,7 +107,8 @@ static class Play
     }
 
     public static Item Lying(Item.ItemType type) => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None)
-        .First(item => item.itemtype == type && item.holder == null && item.inroomIndex == Item.ItemIndex.Null && item.transform.position.y < 0.3f && Mathf.Abs(item.transform.position.z) < 2.7f);
+        .First(item => item.itemtype == type && item.holder == null && item.transform.position.y < 0.3f
+            && (item.inroomIndex == Item.ItemIndex.Null ? Mathf.Abs(item.transform.position.z) < 2.7f : !Scene.roomsLocked[item.inroomIndex].locked));
 
     // Keys of locked rooms that lie where a player can walk: in the hallway or in an open room.
     public static Item[] UsefulKeys() => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None)
@@ -147,5 +148,22 @@ static class Play
             game.Frame();
         }
         Assert.Equal(Person.State.Trapped, Player.state);
+    }
+
+    // Plays on until the condition holds, the player walking off behind the stairs whenever the predator comes near.
+    public static void Survive(Game game, System.Func<bool> until)
+    {
+        Vector3[] hides = { new Vector3(4, 0, 2), new Vector3(44, 0, -2), new Vector3(76, 0, 2) };
+        Engine.step = 0.05f;
+        while (!until() && Time.time < 900)
+        {
+            game.Wait(1);
+            if (Vector3.Distance(Predator.transform.position, Player.transform.position) < 30)
+            {
+                Place(Player, hides.OrderBy(hide => -Vector3.Distance(hide, Predator.transform.position)).First(), Vector3.zero);
+            }
+        }
+        Engine.step = 0.02f;
+        Assert.True(until());
     }
 }

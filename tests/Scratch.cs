@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -11,19 +12,25 @@ public class Scratch
     [Fact]
     public void Debug()
     {
-        for (int seed = 1; seed <= 12; seed++)
+        Game game = Play.Round(1, "playerIndex 1", "predatorIndex 3");
+        Person player = Play.Player;
+        Person predator = Play.Predator;
+        int count = 0;
+        Vector3[] hides = { new Vector3(4, 0, 2), new Vector3(44, 0, -2), new Vector3(76, 0, 2) };
+        while (Time.time < 200)
         {
-            Game game = Play.Round(seed);
-            game.Wait(1.5f);
-            Item key = Play.Lying(Item.ItemType.Key);
-            Play.Approach(game, key);
-            game.Command("Interact 1 0.1");
-            if (Play.Player.inventory[0] != key) { log.WriteLine($"seed {seed} no key"); continue; }
-            for (int frame = 0; frame < 120 / Engine.step && Play.Player.state != Person.State.Trapped; frame++) game.Frame();
-            if (Play.Player.state != Person.State.Trapped) { log.WriteLine($"seed {seed} not caught"); continue; }
-            float caught = Time.time;
-            while (!key.interactable && Time.time < 400 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 1) game.Frame();
-            log.WriteLine($"seed {seed} caught {caught:F0} key out {key.interactable} at {Time.time:F0} errors {Engine.errors}");
+            game.Frame();
+            if (player.personData.spottedBy.Count != count || (count > 0 && predator.personData.person != player))
+            {
+                log.WriteLine($"{Time.time:F2} count {count}->{player.personData.spottedBy.Count} pred {predator.state} person {predator.personData.person} rel {predator.personData.relation} alert {Play.Field<float>(predator, "alertTimer"):F1}");
+                count = player.personData.spottedBy.Count;
+                if (count > 0 && predator.personData.person != player) break;
+            }
+            if (Engine.frame % 50 == 0 && Vector3.Distance(predator.transform.position, player.transform.position) < 30)
+            {
+                Play.Place(player, hides.OrderBy(hide => -Vector3.Distance(hide, predator.transform.position)).First(), Vector3.zero);
+                log.WriteLine($"{Time.time:F2} moved");
+            }
         }
     }
 }
