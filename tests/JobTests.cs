@@ -320,4 +320,23 @@ public class JobTests
         Assert.Contains("sensitivity=80", File.ReadAllLines(Play.SaveFile));
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J12_AKeyMarkerShowsAfterThreeMinutesWithoutAKeyAndHidesNearby()
+    {
+        Game game = Play.Round(1);
+        GameObject marker = Play.Scene.keyRenderer;
+        Play.Survive(game, () => Play.Scene.gameTime > 170);
+        Assert.False(marker.activeSelf);
+        Play.Survive(game, () => marker.activeSelf);
+        Assert.InRange(Play.Scene.gameTime, 180, 200);
+        Item key = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).Where(item => item.itemtype == Item.ItemType.Key).OrderBy(item => Vector3.Distance(item.transform.position, marker.transform.position)).First();
+        Assert.True(Play.Scene.roomsLocked[key.itemIndex].locked);
+        Assert.False(Play.Scene.roomsLocked[key.inroomIndex].locked);
+        Assert.Equal(key.transform.position.x, marker.transform.position.x, 3);
+        Play.Place(Play.Player, marker.transform.position + Vector3.right * 2 - Vector3.up * marker.transform.position.y, marker.transform.position);
+        game.Wait(0.1f);
+        Assert.False(marker.activeSelf);
+        Assert.Equal(0, Engine.errors);
+    }
 }

@@ -157,8 +157,8 @@ static class Play
         Engine.step = 0.05f;
         while (!until() && Time.time < 900)
         {
-            game.Wait(1);
-            if (Vector3.Distance(Predator.transform.position, Player.transform.position) < 30)
+            game.Wait(0.5f);
+            if (Vector3.Distance(Predator.transform.position, Player.transform.position) < 30 || Predator.state == Person.State.Chase)
             {
                 Place(Player, hides.OrderBy(hide => -Vector3.Distance(hide, Predator.transform.position)).First(), Vector3.zero);
             }

@@ -12,25 +12,11 @@ public class Scratch
     [Fact]
     public void Debug()
     {
-        Game game = Play.Round(1, "playerIndex 1", "predatorIndex 3");
-        Person player = Play.Player;
-        Person predator = Play.Predator;
-        int count = 0;
-        Vector3[] hides = { new Vector3(4, 0, 2), new Vector3(44, 0, -2), new Vector3(76, 0, 2) };
-        while (Time.time < 200)
-        {
-            game.Frame();
-            if (player.personData.spottedBy.Count != count || (count > 0 && predator.personData.person != player))
-            {
-                log.WriteLine($"{Time.time:F2} count {count}->{player.personData.spottedBy.Count} pred {predator.state} person {predator.personData.person} rel {predator.personData.relation} alert {Play.Field<float>(predator, "alertTimer"):F1}");
-                count = player.personData.spottedBy.Count;
-                if (count > 0 && predator.personData.person != player) break;
-            }
-            if (Engine.frame % 50 == 0 && Vector3.Distance(predator.transform.position, player.transform.position) < 30)
-            {
-                Play.Place(player, hides.OrderBy(hide => -Vector3.Distance(hide, predator.transform.position)).First(), Vector3.zero);
-                log.WriteLine($"{Time.time:F2} moved");
-            }
-        }
+        Game game = Play.Round(1);
+        GameObject marker = Play.Scene.keyRenderer;
+        game.Wait(60);
+        try { Play.Survive(game, () => marker.activeSelf); } catch (Exception) { }
+        log.WriteLine($"{Time.time:F0} helpTimer {Play.Scene.keyHelpTimer} marker {marker.activeSelf} player {Play.Player.state} at {Play.Player.transform.position} pred {Play.Predator.transform.position} inv0 {Play.Player.inventory[0]} scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex}");
+        foreach (string line in game.output) log.WriteLine(line);
     }
 }
