@@ -339,4 +339,28 @@ public class JobTests
         Assert.False(marker.activeSelf);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J13_BellsRingUntilLunchTimeAndTheModesChangeTheRound()
+    {
+        Game game = Play.Round(1, "predatorIndex 88");
+        Assert.Equal(2, Play.Scene.predators.Count);
+        Assert.Equal(10, Play.Scene.preys.Count);
+        game = Play.Round(1, "hard true");
+        Assert.True(RenderSettings.fog);
+        Assert.Equal(4, Play.Scene.preys.Count + Play.Scene.predators.Count);
+        Assert.Equal(5, Play.Scene.roomsLocked.Count(room => room.Key != Item.ItemIndex.Null && !room.Value.locked));
+        game.Wait(1);
+        Assert.Same(Game.Manager.audioExtras.hardModeAmbience[0], Game.Manager.audioSource.clip);
+        game = Play.Round(1);
+        Play.Survive(game, () => Play.Scene.gameTime > 481);
+        Assert.Same(Game.Manager.audioExtras.bell[0], Game.Manager.audioSource.clip);
+        Assert.Equal(1, Play.Field<int>(Play.Scene, "gameTimeInterval"));
+        Play.Survive(game, () => Play.Scene.gameTime > 480 * 3 - 1);
+        Play.Place(Play.Player, new Vector3(4, 0, 2), Vector3.zero);
+        game.Wait(2);
+        Assert.Same(Play.Player, Play.Predator.personData.person);
+        Assert.Equal(Person.PersonOther.Relation.Prey, Play.Predator.personData.relation);
+        Assert.Equal(0, Engine.errors);
+    }
 }

@@ -155,7 +155,7 @@ static class Play
     {
         Vector3[] hides = { new Vector3(4, 0, 2), new Vector3(44, 0, -2), new Vector3(76, 0, 2) };
         Engine.step = 0.05f;
-        while (!until() && Time.time < 900)
+        while (!until() && Time.time < 1500)
         {
             game.Wait(0.5f);
             if (Vector3.Distance(Predator.transform.position, Player.transform.position) < 30 || Predator.state == Person.State.Chase)
