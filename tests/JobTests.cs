@@ -363,4 +363,33 @@ public class JobTests
         Assert.Equal(Person.PersonOther.Relation.Prey, Play.Predator.personData.relation);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J14_FootstepsCarryByGaitAndAlertAPredator()
+    {
+        Game game = Play.Round(1);
+        Person predator = Play.Predator;
+        Person player = Play.Player;
+        Vector3 behind = Vector3.zero;
+        Play.Survive(game, () =>
+        {
+            behind = predator.transform.position - predator.transform.forward * 9;
+            return Play.Scene.gameTime > 75 && predator.state != Person.State.Chase && predator.personData.person == null
+                && Play.Field<float>(predator, "alertResistTimer") == 0 && !Physics.Raycast(predator.HeadPosition, -predator.transform.forward, 11, 9);
+        });
+        Play.Place(player, behind, behind * 2 - predator.transform.position);
+        AudioSource feet = player.GetComponent<AudioSource>();
+        game.Command("Crouch 1 0.1");
+        game.Command("MoveZ 1 0.8");
+        Assert.Equal(4, feet.maxDistance);
+        Assert.Equal(0, Play.Field<float>(predator, "alertTimer"));
+        game.Command("Crouch 1 0.1");
+        game.Command("MoveZ -1 0.8");
+        Assert.Equal(16, feet.maxDistance);
+        Assert.True(Play.Field<float>(predator, "alertTimer") > 0);
+        Assert.Same(player, predator.personData.person);
+        game.Command("MoveZ 1 Run 1 0.8");
+        Assert.Equal(32, feet.maxDistance);
+        Assert.Equal(0, Engine.errors);
+    }
 }
