@@ -392,4 +392,29 @@ public class JobTests
         Assert.Equal(32, feet.maxDistance);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J15_SettingsAndProgressAreSavedLoadedAndDeleted()
+    {
+        Game game = Play.Start();
+        game.Command("set playerIndex 2");
+        game.Command("set quality 1");
+        game.Command("click LoadSceneClick 1");
+        game.Wait(1);
+        game.Command("click MainMenuReturn");
+        game.Wait(0.5f);
+        Assert.Contains("player_select=2", File.ReadAllLines(Play.SaveFile));
+        GameManager.playerIndex = 0;
+        game = new Game(1);
+        Assert.Equal(2, GameManager.playerIndex);
+        Assert.Equal(1, GameManager.quality);
+        game.Command("click DeleteSave");
+        game.Wait(0.1f);
+        Assert.False(File.Exists(Play.SaveFile));
+        Assert.Equal(0, GameManager.playerIndex);
+        Assert.Equal(2, GameManager.quality);
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        Assert.Single(Object.FindObjectsByType<GameManager>(FindObjectsSortMode.None));
+        Assert.Equal(0, Engine.errors);
+    }
 }
