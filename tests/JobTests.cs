@@ -417,4 +417,29 @@ public class JobTests
         Assert.Single(Object.FindObjectsByType<GameManager>(FindObjectsSortMode.None));
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J16_StudentsWanderPanicAndBellaTakesFood()
+    {
+        Game game = Play.Round(3);
+        game.Wait(1.5f);
+        Person[] students = Play.Scene.preys.Where(prey => !prey.player).ToArray();
+        Vector3[] start = students.Select(student => student.transform.position).ToArray();
+        Item apple = Play.Lying(Item.ItemType.Food);
+        Play.Approach(game, apple);
+        game.Command("Interact 1 0.1");
+        Assert.Same(apple, Play.Player.inventory[1]);
+        bool stolen = false;
+        bool panic = false;
+        while (Time.time < 150 && Play.Player.state != Person.State.Dead)
+        {
+            game.Frame();
+            stolen |= apple.holder == Play.Predator && Play.Player.IsActiveInPlay;
+            panic |= students.Any(student => Play.Field<bool>(student, "panic"));
+        }
+        Assert.Contains(students, student => Vector3.Distance(student.transform.position, start[System.Array.IndexOf(students, student)]) > 3);
+        Assert.True(stolen);
+        Assert.True(panic);
+        Assert.Equal(0, Engine.errors);
+    }
 }
