@@ -442,4 +442,20 @@ public class JobTests
         Assert.True(panic);
         Assert.Equal(0, Engine.errors);
     }
+
+    [Fact]
+    public void J17_AnimationExtrasSwingAndPlayTheHoldingSound()
+    {
+        Game game = Play.Round(1, "predatorIndex 4");
+        Person ligeska = Play.Predator;
+        PersonAnimationExtras extras = ligeska.GetComponent<PersonAnimationExtras>();
+        Transform ear = extras.animateObject[0].transform;
+        game.Wait(1.5f);
+        float before = ear.localEulerAngles.z;
+        game.Wait(0.3f);
+        Assert.NotEqual(before, ear.localEulerAngles.z, 1);
+        Assert.Same(ligeska.audios.otherSteps[0], ligeska.audioSource[0].clip);
+        Assert.InRange(ligeska.audioSource[0].maxDistance, 16 * 1.6f * 2 * 0.75f, 16 * 1.6f * 2);
+        Assert.Equal(0, Engine.errors);
+    }
 }
