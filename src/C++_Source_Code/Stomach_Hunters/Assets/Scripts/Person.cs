@@ -1662,6 +1662,12 @@ public class Person : MonoBehaviour
     }
     void IdleLongCheck()
     {
+        idlePoseTimer -= Time.deltaTime;
+        if (idlePoseTimer <= 0)
+        {
+            idlePoseTimer = 16;
+            animator.SetTrigger(animator_IdleWait);
+        }
     }
     void SightCheck()
     {
