@@ -177,4 +177,37 @@ public class RuleTests
         Assert.True(GameManager.predatorStudents);
         Assert.All(Game.Manager.gameProgress.Values, progress => Assert.Equal(0, progress.cleared));
     }
+
+    [Fact]
+    public void AStudentUnderLigeskasInfluencePointsOutThePlayer()
+    {
+        Game game = Play.Round(5, "predatorIndex 4");
+        Person influenced = null;
+        Play.Survive(game, () => (influenced = Play.Scene.preys.FirstOrDefault(prey => !prey.player && prey.personData.relation == Person.PersonOther.Relation.Influencer)) != null);
+        Assert.Same(Play.Predator, influenced.personData.person);
+        game.Wait(5);
+        Play.Place(Play.Player, influenced.transform.position + influenced.transform.forward * 3, influenced.transform.position);
+        bool pointed = false;
+        for (int frame = 0; frame < 300 && !pointed; frame++)
+        {
+            game.Frame();
+            pointed = influenced.personData.person == Play.Player && Play.Field<float>(influenced, "effectCallTimer") > 0;
+        }
+        Assert.True(pointed);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void AHungryStudentPredatorPicksUpAndEatsAnApple()
+    {
+        Game game = Play.Start(29, false, "predator_1_cleared_amount=1", "predator_2_cleared_amount=1", "predator_3_cleared_amount=1");
+        game.Command("click LoadSceneClick 1");
+        game.Wait(0.5f);
+        Person student = Play.Scene.preys.Single(prey => !prey.player && prey.predator);
+        Assert.False(student.PredatorApex);
+        bool held = false;
+        Play.Survive(game, () => (held |= student.inventory[1] != null && student.inventory[1].itemtype == Item.ItemType.Food) && student.body.belly.contains.Count > 0);
+        Assert.Equal(Item.ItemType.Food, student.body.belly.contains[0].GetComponent<Item>().itemtype);
+        Assert.Equal(0, Engine.errors);
+    }
 }
