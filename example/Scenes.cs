@@ -30,9 +30,9 @@ public static class Scenes
         (Item.ItemIndex.Kitchen, -1), (Item.ItemIndex.PowerRoom, -1), (Item.ItemIndex.JanitorRoom, -1), (Item.ItemIndex.RestroomB, -1)
     };
 
-    public const float RoomWidth = 8;
-    public const float HallHalfWidth = 3;
-    public static float HallLength => Rooms.Length / 2 * RoomWidth;
+    const float RoomWidth = 8;
+    const float HallHalfWidth = 3;
+    static float HallLength => Rooms.Length / 2 * RoomWidth;
 
     public static void Register()
     {
@@ -161,6 +161,7 @@ public static class Scenes
         GameObject skeleton = Make("Skeleton", root.transform, new Vector3(0, 0.1f, 0));
         skeleton.tag = "Bone";
         skeleton.SetActive(false);
+        // The bone has no Rigidbody of its own: its collider joins its person's, so remains lie on the floor.
         GameObject bone = Make("Bone", skeleton.transform, Vector3.zero, 7);
         bone.tag = "Item";
         bone.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.2f, 0.5f);
@@ -271,7 +272,7 @@ public static class Scenes
     }
 
     // Where room k of Rooms stands: its centre, and +1 north of the hallway or -1 south of it.
-    public static (Vector3 center, int side) RoomPlace(int k)
+    static (Vector3 center, int side) RoomPlace(int k)
     {
         int side = k % 2 == 0 ? 1 : -1;
         return (new Vector3((k / 2 + 0.5f) * RoomWidth, 0, side * (HallHalfWidth + RoomWidth / 2)), side);
@@ -377,6 +378,7 @@ public static class Scenes
         item.itemIndex = room;
         item.negativeRotation = negativeRotation;
         item.audio.impacts = Blanks(1);
+        door.AddComponent<ItemSounds>();
     }
 
     static SceneData.ItemFloorsSorted Places(Item.ItemIndex room, int floor, Vector3 center, int count, float spread)
