@@ -216,16 +216,24 @@ namespace UnityEngine
                 behaviour.awoken = true;
                 Call(behaviour, behaviour.awake);
             }
-            if (behaviour.enabled && gameObjectActive(behaviour))
+            if (behaviour.enabled && !behaviour.live && gameObjectActive(behaviour))
             {
+                behaviour.live = true;
                 Call(behaviour, behaviour.onEnable);
             }
         }
 
         static bool gameObjectActive(MonoBehaviour behaviour) => behaviour.IsAlive && behaviour.gameObject.activeInHierarchy;
 
-        internal static void Deactivate(GameObject gameObject)
+        internal static void Deactivate()
         {
+            foreach (MonoBehaviour behaviour in behaviours)
+            {
+                if (!behaviour.gameObject.activeInHierarchy)
+                {
+                    behaviour.live = false;
+                }
+            }
             foreach (Coroutine coroutine in coroutines)
             {
                 if (!coroutine.owner.gameObject.activeInHierarchy)

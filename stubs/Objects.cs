@@ -125,7 +125,7 @@ namespace UnityEngine
             }
             else if (wasActive && !activeInHierarchy)
             {
-                Engine.Deactivate(this);
+                Engine.Deactivate();
             }
         }
 
@@ -243,9 +243,13 @@ namespace UnityEngine
                     return;
                 }
                 enabledValue = value;
-                if (value && gameObject != null && gameObject.activeInHierarchy && this is MonoBehaviour behaviour && behaviour.awoken)
+                if (this is MonoBehaviour behaviour)
                 {
-                    Engine.Call(behaviour, behaviour.onEnable);
+                    behaviour.live = false;
+                    if (value && gameObject != null && gameObject.activeInHierarchy && behaviour.awoken)
+                    {
+                        Engine.Awaken(behaviour);
+                    }
                 }
             }
         }
@@ -256,6 +260,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal bool awoken;
+        [NonSerialized] internal bool live;
         [NonSerialized] internal bool started;
         [NonSerialized] internal Action awake, onEnable, start, update, lateUpdate;
         [NonSerialized] internal Action<Collision> onCollisionEnter;

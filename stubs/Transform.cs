@@ -111,7 +111,7 @@ namespace UnityEngine
             }
             else if (wasActive && !gameObject.activeInHierarchy)
             {
-                Engine.Deactivate(gameObject);
+                Engine.Deactivate();
             }
         }
 

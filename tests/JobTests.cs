@@ -106,11 +106,15 @@ public class JobTests
         Play.Approach(game, Play.Door(key.itemIndex));
         Assert.True(Play.Shown(game, "prompt: [Q]: Switch"));
         game.Command("Mouse Y 1 1");
+        game.Wait(2);
         game.Command("Interact 1 0.1");
         game.Wait(1);
         Assert.Null(player.inventory[1]);
         Assert.True(paper.interactable);
         Assert.InRange(paper.transform.position.y, 0, 0.3f);
+        AudioSource impact = paper.GetComponent<AudioSource>();
+        Assert.Same(paper.audio.impacts[0], impact.clip);
+        Assert.Equal(paper.loudness, impact.maxDistance);
         game.Command("click InventoryButtonSelect 0");
         Assert.Equal(0, player.inventorySelection);
         Assert.Equal(0, Engine.errors);
