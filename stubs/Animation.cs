@@ -140,7 +140,7 @@ namespace UnityEngine
                 MethodInfo method = Engine.FindMethod(behaviour.GetType(), animationEvent.functionName, typeof(int));
                 if (method != null)
                 {
-                    Engine.Call(behaviour, () => method.Invoke(behaviour, new object[] { animationEvent.intParameter }));
+                    Engine.Call(() => method.Invoke(behaviour, new object[] { animationEvent.intParameter }));
                 }
             }
         }

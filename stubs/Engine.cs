@@ -66,7 +66,7 @@ namespace UnityEngine
                 if (!behaviour.started && behaviour.awoken && behaviour.IsAlive && behaviour.isActiveAndEnabled)
                 {
                     behaviour.started = true;
-                    Call(behaviour, behaviour.start);
+                    Call(behaviour.start);
                 }
             }
             Physics.Simulate(Time.deltaTime);
@@ -74,7 +74,7 @@ namespace UnityEngine
             {
                 if (behaviour.started && behaviour.IsAlive && behaviour.isActiveAndEnabled)
                 {
-                    Call(behaviour, behaviour.update);
+                    Call(behaviour.update);
                 }
             }
             foreach (Coroutine coroutine in coroutines.ToArray())
@@ -97,7 +97,7 @@ namespace UnityEngine
             {
                 if (behaviour.started && behaviour.IsAlive && behaviour.isActiveAndEnabled)
                 {
-                    Call(behaviour, behaviour.lateUpdate);
+                    Call(behaviour.lateUpdate);
                 }
             }
             EndOfFrame();
@@ -214,12 +214,12 @@ namespace UnityEngine
             if (!behaviour.awoken)
             {
                 behaviour.awoken = true;
-                Call(behaviour, behaviour.awake);
+                Call(behaviour.awake);
             }
             if (behaviour.enabled && !behaviour.live && gameObjectActive(behaviour))
             {
                 behaviour.live = true;
-                Call(behaviour, behaviour.onEnable);
+                Call(behaviour.onEnable);
             }
         }
 
@@ -268,7 +268,7 @@ namespace UnityEngine
             coroutine.resumeTime = coroutine.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
         }
 
-        internal static void Call(Component target, Action callback)
+        internal static void Call(Action callback)
         {
             if (callback == null)
             {

@@ -372,7 +372,7 @@ namespace UnityEngine
                         {
                             if (behaviour.onCollisionEnter != null && behaviour.isActiveAndEnabled)
                             {
-                                Engine.Call(behaviour, () => behaviour.onCollisionEnter(collision));
+                                Engine.Call(() => behaviour.onCollisionEnter(collision));
                             }
                         }
                     }
