@@ -61,7 +61,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
             GameObject source = original as GameObject ?? (original as Component).gameObject;
-            GameObject clone = Serializer.Clone(source, parent, position, rotation, out Dictionary<Object, Object> map);
+            Serializer.Clone(source, parent, position, rotation, out Dictionary<Object, Object> map);
             return (T)map[original];
         }
 

@@ -37,13 +37,13 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform;
+        public Transform transform => collider.BodyTransform;
     }
 
     public class Collision
     {
         public Collider collider;
-        public Transform transform => collider.attachedRigidbody ? collider.attachedRigidbody.transform : collider.transform;
+        public Transform transform => collider.BodyTransform;
         public GameObject gameObject => transform.gameObject;
     }
 
@@ -76,6 +76,9 @@ namespace UnityEngine
                 return body;
             }
         }
+
+        // What a hit on this collider reports: its rigidbody's transform if it has one, as in Unity.
+        internal Transform BodyTransform => attachedRigidbody ? attachedRigidbody.transform : transform;
 
         public Bounds bounds
         {

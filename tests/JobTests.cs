@@ -127,7 +127,7 @@ public class JobTests
         game.Wait(1.5f);
         Person player = Play.Player;
         Item key = Play.UsefulKeys()[0];
-        Assert.Equal(new Color(0.4f, 0, 0.65f), Play.Tint(key));
+        Assert.Equal(new Color(0.4f, 0, 0.65f), Play.MaterialValue(key, "_Color"));
         Play.Approach(game, key);
         game.Command("Interact 1 0.1");
         Item other = Object.FindObjectsByType<Item>(FindObjectsSortMode.None).First(item => item.itemtype == Item.ItemType.Door && item.itemIndex != key.itemIndex && Play.Scene.roomsLocked[item.itemIndex].locked);
@@ -143,7 +143,7 @@ public class JobTests
         Assert.False(Play.Scene.roomsLocked[key.itemIndex].locked);
         Assert.False(door.interactable);
         Assert.InRange(Quaternion.Angle(door.transform.rotation, Quaternion.Euler(270, 0, 0)), 80, 90);
-        Assert.Equal(0f, (float)Play.Field<System.Collections.Generic.Dictionary<string, object>>(key.GetComponent<Renderer>().material, "values")["_Color_Blend"]);
+        Assert.Equal(0f, Play.MaterialValue(key, "_Color_Blend"));
         Item exitKey = Play.Field<Item>(Play.Scene, "keyExit");
         Assert.False(exitKey.gameObject.activeSelf);
         while (Play.Scene.doorsUnlocked < Play.Scene.doorsToUnlockForKey)

@@ -80,7 +80,6 @@ static class Play
         }
     }
 
-    public static Item Key(Item.ItemIndex room) => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None).First(item => item.itemtype == Item.ItemType.Key && item.itemIndex == room);
     public static Item Door(Item.ItemIndex room) => UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None).First(item => item.itemtype == Item.ItemType.Door && item.itemIndex == room);
 
     public static bool Shown(Game game, string text) => game.output.Any(line => line.EndsWith(text));
@@ -126,7 +125,8 @@ static class Play
         return key.itemIndex;
     }
 
-    public static Color Tint(Item item) => (Color)Field<System.Collections.Generic.Dictionary<string, object>>(item.GetComponent<Renderer>().material, "values")["_Color"];
+    // What the scripts last set on an item's material under that property name.
+    public static object MaterialValue(Item item, string property) => Field<System.Collections.Generic.Dictionary<string, object>>(item.GetComponent<Renderer>().material, "values")[property];
 
     // Unlocks doors until the exit key can be reached, then takes it and unlocks the Entrance.
     public static void OpenExit(Game game)
