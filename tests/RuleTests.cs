@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -208,6 +209,50 @@ public class RuleTests
         bool held = false;
         Play.Survive(game, () => (held |= student.inventory[1] != null && student.inventory[1].itemtype == Item.ItemType.Food) && student.body.belly.contains.Count > 0);
         Assert.Equal(Item.ItemType.Food, student.body.belly.contains[0].GetComponent<Item>().itemtype);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void WhenSomeoneIsEatenStudentsFacingThePredatorPanicAndWithinEightMetresAllDo()
+    {
+        Play.Round(1);
+        Person predator = Play.Predator;
+        Play.Place(predator, new Vector3(10, 0, 0), new Vector3(20, 0, 0));
+        Play.Place(Play.Player, new Vector3(10.8f, 0, 0), predator.transform.position);
+        Person[] students = Play.Scene.preys.Where(prey => !prey.player && !prey.predator).Take(4).ToArray();
+        Vector3[] places = { new Vector3(22, 0, -1), new Vector3(22, 0, 1), new Vector3(16, 0, -1), new Vector3(16, 0, 1) };
+        for (int i = 0; i < students.Length; i++)
+        {
+            Play.Place(students[i], places[i], i % 2 == 0 ? predator.transform.position : places[i] * 2 - predator.transform.position);
+            students[i].body.headTransform.rotation = students[i].transform.rotation;
+        }
+        typeof(Person).GetMethod("IngestCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(predator, new object[] { false });
+        Assert.Contains(Play.Player.gameObject, predator.body.belly.contains);
+        Assert.Equal(new[] { true, false, true, true }, students.Select(student => Play.Field<bool>(student, "panic")));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void AHungryStudentPredatorTakesWhatItsSightRayHitsNotWhatItAimedAt()
+    {
+        Game game = Play.Start(29, false, "predator_1_cleared_amount=1", "predator_2_cleared_amount=1", "predator_3_cleared_amount=1");
+        game.Command("click LoadSceneClick 1");
+        game.Wait(0.5f);
+        Person hunter = Play.Scene.preys.Single(prey => !prey.player && prey.predator);
+        Person student = Play.Scene.preys.First(prey => !prey.player && !prey.predator);
+        Item key = Play.Lying(Item.ItemType.Key);
+        key.transform.position = new Vector3(96, 0.05f, 24);
+        for (int frame = 0; frame < 500 && hunter.personData.person != student; frame++)
+        {
+            Play.Place(hunter, new Vector3(90, 0, 24), key.transform.position);
+            Play.Place(student, new Vector3(93, 0, 24), key.transform.position);
+            hunter.body.headTransform.rotation = hunter.transform.rotation;
+            hunter.body.belly.hungerTimer = 0;
+            Play.Set(hunter, "sightTimer", 0f);
+            game.Frame();
+        }
+        Assert.Same(student, hunter.personData.person);
+        Assert.Equal(Person.PersonOther.Relation.Prey, hunter.personData.relation);
         Assert.Equal(0, Engine.errors);
     }
 }

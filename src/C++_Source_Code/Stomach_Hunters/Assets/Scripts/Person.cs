@@ -1784,7 +1784,7 @@ public class Person : MonoBehaviour
                     {
                         if (itemToEat == null && hit.transform.CompareTag("Item"))
                         {
-                            itemToEat = colliders[i].GetComponent<Item>();
+                            itemToEat = hit.transform.GetComponent<Item>();
                             if (itemToEat.itemtype != Item.ItemType.Food || !itemToEat.interactable || !body.belly.HasSpaceForItem(itemToEat))
                             {
                                 itemToEat = null;
@@ -1795,7 +1795,7 @@ public class Person : MonoBehaviour
                         {
                             if (preyToEat == null)
                             {
-                                preyToEat = colliders[i].GetComponent<Person>();
+                                preyToEat = hit.transform.GetComponent<Person>();
                                 if (!preyToEat.IsActiveInPlay || !body.belly.HasSpaceForPrey(this, preyToEat))
                                 {
                                     preyToEat = null;
@@ -3358,7 +3358,7 @@ public class Person : MonoBehaviour
                         }
                     }
                     Vector3 direction = person.HeadPosition - MidPosition;
-                    if (Vector3.Angle(person.body.headTransform.forward, MidPosition) < SIGHTANGLE || direction.magnitude < 8)
+                    if (Vector3.Angle(person.body.headTransform.forward, -direction) < SIGHTANGLE || direction.magnitude < 8)
                     {
                         if (!Physics.Raycast(MidPosition, direction, direction.magnitude, 9))
                         {
