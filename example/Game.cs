@@ -102,9 +102,13 @@ public class Game
                 Joystick joystick = GameManager.joystick[int.Parse(words[1])];
                 joystick.Horizontal = Number(words[2]);
                 joystick.Vertical = Number(words[3]);
-                Wait(Number(words[4]));
-                joystick.Horizontal = 0;
-                joystick.Vertical = 0;
+                // Without SECONDS the stick stays held until the next line for it, while other commands run.
+                if (words.Length > 4)
+                {
+                    Wait(Number(words[4]));
+                    joystick.Horizontal = 0;
+                    joystick.Vertical = 0;
+                }
                 break;
             default:
                 // AXIS VALUE [AXIS VALUE ...] SECONDS: holds the axes together, then lets them go.
@@ -144,7 +148,7 @@ public class Game
         foreach (Item item in UnityEngine.Object.FindObjectsByType<Item>(FindObjectsSortMode.None))
         {
             float distance = Vector3.Distance(item.transform.position, player.transform.position);
-            if (distance <= 6 && item.holder != player)
+            if (distance <= 6 && item != player.inventory[0] && item != player.inventory[1])
             {
                 Print($"  item: {Describe(item)} ({item.itemtype}) at {item.transform.position}, {distance:F1} m");
             }

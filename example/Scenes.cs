@@ -173,7 +173,7 @@ public static class Scenes
         body.bone.audio.impacts = Blanks(1);
         if (predator)
         {
-            GameObject belly = Make("Belly", root.transform, new Vector3(0, 1, 0.25f));
+            GameObject belly = Make("Belly", root.transform, new Vector3(0, 1, 0.25f), 8);
             belly.AddComponent<AudioSource>();
             belly.AddComponent<SphereCollider>().radius = 0.0001f;
             belly.AddComponent<MagicaCloth2.MagicaCloth>();

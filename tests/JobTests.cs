@@ -80,6 +80,12 @@ public class JobTests
         game.Wait(0.1f);
         Assert.True(Play.Player.IsCrouchActive);
         Assert.Equal(Game.Manager.colorSelected, GameManager.userInterfaceData.touchButton[1].color);
+        game.Command("joystick 0 0 1");
+        game.Command("click TouchButtonAction 1");
+        game.Wait(0.5f);
+        Assert.True(Play.Player.IsRunning);
+        Assert.Equal(Game.Manager.colorSelected, GameManager.userInterfaceData.touchButton[2].color);
+        game.Command("joystick 0 0 0");
         Assert.Equal(0, Engine.errors);
     }
 
@@ -269,6 +275,12 @@ public class JobTests
         Person player = Play.Player;
         Assert.Equal(Person.PersonName.Bella, player.personName);
         Assert.True(Play.Shown(game, "stomach: 100%"));
+        game.Wait(1);
+        game.Command("Crouch 1 0.1");
+        Assert.True(player.IsCrouchActive);
+        game.Wait(0.1f);
+        game.Command("Crouch 1 0.1");
+        Assert.False(player.IsCrouchActive);
         Play.Survive(game, () => player.body.belly.CanEat && !player.personData.IsSpotted);
         Assert.True(Play.Shown(game, "stomach: 50%"));
         game.Command("Toggle 1 0.1");
