@@ -1,8 +1,9 @@
 // Stand-in for Unity's physics (UnityEngine.Physics, Collider, BoxCollider, SphereCollider, CapsuleCollider,
 // Rigidbody): every collider is taken as its world bounds. Queries run over the enabled colliders of active
 // objects whose layer is in the mask, and a collider that holds a ray's origin is not hit. A non-kinematic
-// body moves by its velocity, falls with gravity, is pushed out of the colliders it runs into, and its
-// scripts get OnCollisionEnter when a contact begins.
+// body moves by its velocity, falls with gravity, is pushed out of the colliders it runs into (of two
+// non-kinematic bodies only the lighter, pushed aside), and its scripts get OnCollisionEnter when a contact
+// begins.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -360,7 +361,13 @@ namespace UnityEngine
                         {
                             otherBody.restingSteps = 0;
                         }
-                        grounded |= PushOut(body, a, b);
+                        // Of two loose bodies, the lighter is pushed aside out of the heavier, which walks on.
+                        bool loose = otherBody != null && bodies.ContainsKey(otherBody);
+                        if (loose && otherBody.mass < body.mass)
+                        {
+                            continue;
+                        }
+                        grounded |= PushOut(body, a, b, loose && otherBody.mass > body.mass);
                     }
                 }
                 int resting = body.restingSteps;
@@ -384,11 +391,11 @@ namespace UnityEngine
             }
         }
 
-        static bool PushOut(Rigidbody body, Bounds a, Bounds b)
+        static bool PushOut(Rigidbody body, Bounds a, Bounds b, bool aside)
         {
             int axis = -1;
             float push = 0;
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 3; i += aside ? 2 : 1)
             {
                 float up = b.max[i] - a.min[i];
                 float down = a.max[i] - b.min[i];

@@ -240,7 +240,7 @@ public class JobTests
     [Fact]
     public void J09_APredatorDigestsGainsWeightAndVomitsKeysAndBones()
     {
-        Game game = Play.Round(9);
+        Game game = Play.Round(5);
         game.Wait(1.5f);
         Item key = Play.Lying(Item.ItemType.Key);
         Play.Approach(game, key);

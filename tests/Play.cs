@@ -150,7 +150,8 @@ static class Play
         Assert.Equal(Person.State.Trapped, Player.state);
     }
 
-    // Plays on until the condition holds, the player walking off behind the stairs whenever the predator comes near.
+    // Plays on until the condition holds, the player walking off behind the stairs whenever the predator comes near:
+    // to the furthest place the predator can't see, or else the furthest.
     public static void Survive(Game game, System.Func<bool> until)
     {
         Vector3[] hides = { new Vector3(4, 0, 2), new Vector3(44, 0, -2), new Vector3(76, 0, 2) };
@@ -160,7 +161,8 @@ static class Play
             game.Wait(0.5f);
             if (Vector3.Distance(Predator.transform.position, Player.transform.position) < 30 || Predator.state == Person.State.Chase)
             {
-                Place(Player, hides.OrderBy(hide => -Vector3.Distance(hide, Predator.transform.position)).First(), Vector3.zero);
+                Place(Player, hides.OrderBy(hide => Physics.Raycast(Predator.HeadPosition, hide + Vector3.up - Predator.HeadPosition, Vector3.Distance(hide, Predator.transform.position), 9) ? 0 : 1)
+                    .ThenBy(hide => -Vector3.Distance(hide, Predator.transform.position)).First(), Vector3.zero);
             }
         }
         Engine.step = 0.02f;
