@@ -198,13 +198,19 @@ public class RuleTests
         Assert.Equal(0, Engine.errors);
     }
 
+    // Starts a round on seed 29 with a save that has cleared the first three predators, so one student is a predator.
+    static Person StudentPredator(out Game game)
+    {
+        game = Play.Start(29, false, "predator_1_cleared_amount=1", "predator_2_cleared_amount=1", "predator_3_cleared_amount=1");
+        game.Command("click LoadSceneClick 1");
+        game.Wait(0.5f);
+        return Play.Scene.preys.Single(prey => !prey.player && prey.predator);
+    }
+
     [Fact]
     public void AHungryStudentPredatorPicksUpAndEatsAnApple()
     {
-        Game game = Play.Start(29, false, "predator_1_cleared_amount=1", "predator_2_cleared_amount=1", "predator_3_cleared_amount=1");
-        game.Command("click LoadSceneClick 1");
-        game.Wait(0.5f);
-        Person student = Play.Scene.preys.Single(prey => !prey.player && prey.predator);
+        Person student = StudentPredator(out Game game);
         Assert.False(student.PredatorApex);
         bool held = false;
         Play.Survive(game, () => (held |= student.inventory[1] != null && student.inventory[1].itemtype == Item.ItemType.Food) && student.body.belly.contains.Count > 0);
@@ -235,10 +241,7 @@ public class RuleTests
     [Fact]
     public void AHungryStudentPredatorTakesWhatItsSightRayHitsNotWhatItAimedAt()
     {
-        Game game = Play.Start(29, false, "predator_1_cleared_amount=1", "predator_2_cleared_amount=1", "predator_3_cleared_amount=1");
-        game.Command("click LoadSceneClick 1");
-        game.Wait(0.5f);
-        Person hunter = Play.Scene.preys.Single(prey => !prey.player && prey.predator);
+        Person hunter = StudentPredator(out Game game);
         Person student = Play.Scene.preys.First(prey => !prey.player && !prey.predator);
         Item key = Play.Lying(Item.ItemType.Key);
         key.transform.position = new Vector3(96, 0.05f, 24);
