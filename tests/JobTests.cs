@@ -39,6 +39,19 @@ public class JobTests
         Assert.True(GameManager.userInterfaceData.game.gameObject.activeInHierarchy);
         Assert.True(Game.Manager.start);
         Assert.Equal(0, Engine.errors);
+        game = Play.Start();
+        System.Action school = Engine.scenes[1];
+        Engine.scenes[1] = () =>
+        {
+            school();
+            SceneData few = Object.FindAnyObjectByType<SceneData>();
+            few.itemLocations = few.itemLocations.Where(place => place.itemIndex == Item.ItemIndex.PrincipleOffice || place.itemIndex == Item.ItemIndex.Kitchen).ToArray();
+        };
+        game.Command("click LoadSceneClick 1");
+        game.Wait(0.5f);
+        Assert.True(Play.Shown(game, "log: ERROR: Couldn't find location"));
+        Assert.Equal(7, Play.Scene.preys.Count);
+        Assert.Equal(0, Engine.errors);
     }
 
     [Fact]
@@ -265,6 +278,12 @@ public class JobTests
         Assert.True(belly.hungerTimer > hunger);
         Assert.Equal(-1, belly.process);
         Assert.DoesNotContain(key.gameObject, belly.contains);
+        Item paper = Play.Lying(Item.ItemType.Paper);
+        Item apple = Play.Lying(Item.ItemType.Food);
+        belly.contains.AddRange(new[] { paper.gameObject, apple.gameObject });
+        predator.DigestionCoroutine(1);
+        Assert.False(paper.gameObject.activeSelf);
+        Assert.Equal(Item.ItemType.Null, apple.itemtype);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -415,6 +434,7 @@ public class JobTests
         Game game = Play.Start();
         game.Command("set playerIndex 2");
         game.Command("set quality 1");
+        game.Command("set playerUniform 1");
         game.Command("click LoadSceneClick 1");
         game.Wait(1);
         game.Command("click MainMenuReturn");
@@ -424,6 +444,7 @@ public class JobTests
         game = new Game(1);
         Assert.Equal(2, GameManager.playerIndex);
         Assert.Equal(1, GameManager.quality);
+        Assert.Equal(1, GameManager.playerUniform);
         game.Command("click DeleteSave");
         game.Wait(0.1f);
         Assert.False(File.Exists(Play.SaveFile));

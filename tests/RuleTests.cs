@@ -219,6 +219,22 @@ public class RuleTests
     }
 
     [Fact]
+    public void APredatorEatingAStudentPredatorLeavesTheFoodItWasWalkingTo()
+    {
+        Person student = StudentPredator(out Game game);
+        Play.Survive(game, () => student.inventory[2] != null);
+        Item food = student.inventory[2];
+        Person predator = Play.Predator;
+        Play.Place(predator, student.transform.position + Vector3.forward, student.transform.position);
+        predator.personData.SetPerson(student, Person.PersonOther.Relation.Prey);
+        typeof(Person).GetMethod("IngestCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(predator, new object[] { false });
+        Assert.Contains(student.gameObject, predator.body.belly.contains);
+        Assert.DoesNotContain(food.gameObject, predator.body.belly.contains);
+        Assert.True(food.interactable);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
     public void WhenSomeoneIsEatenStudentsFacingThePredatorPanicAndWithinEightMetresAllDo()
     {
         Play.Round(1);

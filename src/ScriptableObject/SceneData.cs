@@ -202,8 +202,11 @@ public class SceneData : MonoBehaviour
                         }
                     }
 
-                    keyRenderer.transform.position = new Vector3(keys[index].transform.position.x, keys[index].transform.position.y + (keys[index].sideLongest), keys[index].transform.position.z);
-                    keyRenderer.SetActive(true);
+                    if (dist < 800)
+                    {
+                        keyRenderer.transform.position = new Vector3(keys[index].transform.position.x, keys[index].transform.position.y + (keys[index].sideLongest), keys[index].transform.position.z);
+                    }
+                    keyRenderer.SetActive(dist < 800);
                 }
                 else
                 {
@@ -241,7 +244,7 @@ public class SceneData : MonoBehaviour
                     }
                     else
                     {
-                        return;
+                        continue;
                     }
                     if (person.inventory[1] != null)
                     {
@@ -814,6 +817,8 @@ public class SceneData : MonoBehaviour
             if (attemptsCount == 6)
             {
                 print("ERROR: Couldn't find location");
+                items.RemoveAt(itemRandomIndex);
+                continue;
             }
 
             indexSomething = Random.Range(0, itemLocations.Count);
@@ -842,7 +847,7 @@ public class SceneData : MonoBehaviour
         }
 
         int leftoverPaper = Random.Range(8, 24);
-        while (leftoverPaper > 0)
+        while (leftoverPaper > 0 && itemLocationsList.Count > 0)
         {
             leftoverPaper--;
             int indexLocation = Random.Range(0, itemLocationsList.Count);
@@ -910,6 +915,7 @@ public class SceneData : MonoBehaviour
             float dist = new Vector3((positionsStored[i].x - predator.transform.position.x), (positionsStored[i].y - predator.transform.position.y) * 4, positionsStored[i].z - predator.transform.position.z).magnitude;
             if (dist > distance1)
             {
+                distance2 = distance1;
                 distance1 = dist;
                 temp[1] = temp[0];
                 temp[0] = positionsStored[i];

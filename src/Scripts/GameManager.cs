@@ -917,6 +917,7 @@ public class GameManager : MonoBehaviour
                 predatorStudentGenderLock = tigerForgeFileSave.GetBool("predator_students_gender_lock", predatorStudentGenderLock);
 
                 playerIndex = tigerForgeFileSave.GetInt("player_select", playerIndex);
+                playerUniform = tigerForgeFileSave.GetInt("player_uniform", playerUniform);
 
                 foreach (var item in gameProgress)
                 {

@@ -110,7 +110,7 @@ public class Item : MonoBehaviour
                     imageIndex = 3;
                     name = "Small Apple";
                     gameObject.name = "Apple (Small)";
-                    capacity = Mathf.RoundToInt(capacity / 2);
+                    capacity = Mathf.RoundToInt(capacity / 2f);
                     transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
                 }
                 else if (chance >= 80 && chance < 97)

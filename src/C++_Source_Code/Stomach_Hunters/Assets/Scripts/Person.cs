@@ -1829,7 +1829,7 @@ public class Person : MonoBehaviour
                     for (int i = 0; i < GameManager.instance.sceneData.preys.Count; i++)
                     {
                         Person person = GameManager.instance.sceneData.preys[i];
-                        if (person.player && person.gameObject != gameObject && person.IsActiveInPlay && personData.person.body.belly.HasSpaceForPrey(this, person))
+                        if (person.player && person.gameObject != gameObject && person.IsActiveInPlay && personData.person.body.belly.HasSpaceForPrey(personData.person, person))
                         {
                             Vector3 direction = person.HeadPosition - HeadPosition;
                             float distance = direction.magnitude;
@@ -3322,7 +3322,7 @@ public class Person : MonoBehaviour
                 personData.person.body.belly.contains.Clear();
                 personData.person.body.belly.CapacityCheck(personData.person);
             }
-            for (int i = 0; i < personData.person.inventory.Length; i++)
+            for (int i = 0; i < personData.person.inventory.Length - 1; i++)
             {
                 if (personData.person.inventory[i] == null)
                 {
@@ -3937,7 +3937,7 @@ public class Person : MonoBehaviour
             personData.SetPerson(null);
         }
         float timerMax = (8 * ((float)body.belly.capacityCurrent / (float)body.belly.capacity)) + 8;
-        for (int i = 0; i < body.belly.contains.Count; i++)
+        for (int i = body.belly.contains.Count - 1; i >= 0; i--)
         {
             body.belly.Digest(body.belly.contains[i]);
         }
