@@ -218,6 +218,12 @@ public class RuleTests
         Assert.Equal(0, Engine.errors);
     }
 
+    // Has the predator swallow the person it holds, as its chase does on reaching them.
+    static void Swallow(Person predator)
+    {
+        typeof(Person).GetMethod("IngestCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(predator, new object[] { false });
+    }
+
     [Fact]
     public void APredatorEatingAStudentPredatorLeavesTheFoodItWasWalkingTo()
     {
@@ -227,7 +233,7 @@ public class RuleTests
         Person predator = Play.Predator;
         Play.Place(predator, student.transform.position + Vector3.forward, student.transform.position);
         predator.personData.SetPerson(student, Person.PersonOther.Relation.Prey);
-        typeof(Person).GetMethod("IngestCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(predator, new object[] { false });
+        Swallow(predator);
         Assert.Contains(student.gameObject, predator.body.belly.contains);
         Assert.DoesNotContain(food.gameObject, predator.body.belly.contains);
         Assert.True(food.interactable);
@@ -248,7 +254,7 @@ public class RuleTests
             Play.Place(students[i], places[i], i % 2 == 0 ? predator.transform.position : places[i] * 2 - predator.transform.position);
             students[i].body.headTransform.rotation = students[i].transform.rotation;
         }
-        typeof(Person).GetMethod("IngestCoroutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(predator, new object[] { false });
+        Swallow(predator);
         Assert.Contains(Play.Player.gameObject, predator.body.belly.contains);
         Assert.Equal(new[] { true, false, true, true }, students.Select(student => Play.Field<bool>(student, "panic")));
         Assert.Equal(0, Engine.errors);
