@@ -660,7 +660,7 @@ public class SceneData : MonoBehaviour
             }
         }
 
-        int indexSomething = 0;
+        int locationIndex = 0;
         int playerItemLimit = 1;
         for (int i = 0; i < itemLocationsList.Count; i++)
         {
@@ -678,13 +678,13 @@ public class SceneData : MonoBehaviour
         {
             if (items[i].itemtype == Item.ItemType.Food && playerItemLimit > 0)
             {
-                indexSomething = Random.Range(0, itemLocationsKitchen.Count);
+                locationIndex = Random.Range(0, itemLocationsKitchen.Count);
                 items[i].gameObject.SetActive(true);
-                items[i].transform.position = itemLocationsKitchen[indexSomething].transform.position;
+                items[i].transform.position = itemLocationsKitchen[locationIndex].transform.position;
                 items[i].transform.rotation = Random.rotationUniform;
                 SetForceRandom(items[i]);
-                itemLocationsList.Remove(itemLocationsKitchen[indexSomething]);
-                itemLocationsKitchen.RemoveAt(indexSomething);
+                itemLocationsList.Remove(itemLocationsKitchen[locationIndex]);
+                itemLocationsKitchen.RemoveAt(locationIndex);
                 playerItemLimit--;
                 roomsLocked[Item.ItemIndex.Kitchen].count++;
                 CheckLocationsCount(Item.ItemIndex.Kitchen, -1);
@@ -693,7 +693,7 @@ public class SceneData : MonoBehaviour
                 i--;
             }
         }
-        indexSomething = Random.Range(0, itemLocationsPrincipleOffice.Count);
+        locationIndex = Random.Range(0, itemLocationsPrincipleOffice.Count);
         int keyIteration = 4;
         int keyIndex = Random.Range(0, keys.Count);
 
@@ -718,14 +718,14 @@ public class SceneData : MonoBehaviour
                 roomsLocked[Item.ItemIndex.PrincipleOffice].blockedItemIndexList.Add(keys[keyIndex].itemIndex);
             }
             keys[keyIndex].gameObject.SetActive(true);
-            keys[keyIndex].transform.SetPositionAndRotation(itemLocationsPrincipleOffice[indexSomething].transform.position, Random.rotationUniform);
+            keys[keyIndex].transform.SetPositionAndRotation(itemLocationsPrincipleOffice[locationIndex].transform.position, Random.rotationUniform);
             keys[keyIndex].CheckDoorLocked();
             keys[keyIndex].inroomIndex = Item.ItemIndex.PrincipleOffice;
             SetForceRandom(keys[keyIndex]);
 
             items.Remove(keys[keyIndex]);
-            itemLocationsList.Remove(itemLocationsPrincipleOffice[indexSomething]);
-            itemLocationsPrincipleOffice.RemoveAt(indexSomething);
+            itemLocationsList.Remove(itemLocationsPrincipleOffice[locationIndex]);
+            itemLocationsPrincipleOffice.RemoveAt(locationIndex);
             roomsLocked[Item.ItemIndex.PrincipleOffice].count++;
         }
 
@@ -821,29 +821,29 @@ public class SceneData : MonoBehaviour
                 continue;
             }
 
-            indexSomething = Random.Range(0, itemLocations.Count);
-            if (itemLocations[indexSomething].itemIndex != Item.ItemIndex.Null)
+            locationIndex = Random.Range(0, itemLocations.Count);
+            if (itemLocations[locationIndex].itemIndex != Item.ItemIndex.Null)
             {
-                roomsLocked[itemLocations[indexSomething].itemIndex].count++;
+                roomsLocked[itemLocations[locationIndex].itemIndex].count++;
 
-                if (roomsLocked[items[itemRandomIndex].itemIndex].locked && roomsLocked[itemLocations[indexSomething].itemIndex].locked)
+                if (roomsLocked[items[itemRandomIndex].itemIndex].locked && roomsLocked[itemLocations[locationIndex].itemIndex].locked)
                 {
                     for (int i = 0; i < roomsLocked[items[itemRandomIndex].itemIndex].blockedItemIndexList.Count; i++)
                     {
-                        roomsLocked[itemLocations[indexSomething].itemIndex].blockedItemIndexList.Add(roomsLocked[items[itemRandomIndex].itemIndex].blockedItemIndexList[i]);
+                        roomsLocked[itemLocations[locationIndex].itemIndex].blockedItemIndexList.Add(roomsLocked[items[itemRandomIndex].itemIndex].blockedItemIndexList[i]);
                     }
                 }
             }
 
             items[itemRandomIndex].gameObject.SetActive(true);
-            items[itemRandomIndex].transform.SetPositionAndRotation(itemLocations[indexSomething].transform.position, Random.rotation);
+            items[itemRandomIndex].transform.SetPositionAndRotation(itemLocations[locationIndex].transform.position, Random.rotation);
             items[itemRandomIndex].CheckDoorLocked();
-            items[itemRandomIndex].inroomIndex = itemLocations[indexSomething].itemIndex;
+            items[itemRandomIndex].inroomIndex = itemLocations[locationIndex].itemIndex;
             SetForceRandom(items[itemRandomIndex]);
 
             items.RemoveAt(itemRandomIndex);
-            CheckLocationsCount(itemLocations[indexSomething].itemIndex, itemLocations[indexSomething].floor);
-            itemLocationsList.Remove(itemLocations[indexSomething]);
+            CheckLocationsCount(itemLocations[locationIndex].itemIndex, itemLocations[locationIndex].floor);
+            itemLocationsList.Remove(itemLocations[locationIndex]);
         }
 
         int leftoverPaper = Random.Range(8, 24);

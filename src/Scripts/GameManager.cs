@@ -719,7 +719,7 @@ public class GameManager : MonoBehaviour
     }
 
     //Update users text depending on the situation of the user behind too in person's update
-    public void InformationTextUpdateUI(Person person, int intTemp, bool disable = false)
+    public void InformationTextUpdateUI(Person person, int textType, bool disable = false)
     {
         if (person != personUserInterface)
         {
@@ -730,24 +730,24 @@ public class GameManager : MonoBehaviour
 
         if (disable)
         {
-            intTemp = 0;
+            textType = 0;
         }
 
         textPointer = 1;
 
-        if (intTemp == 0)
+        if (textType == 0)
         {
             userInterfaceData.gameplayText.text = "";
             textPointer = 0;
         }
-        else if (intTemp == -2)
+        else if (textType == -2)
         {
             if (person.personData.person.vibarateActive == false)
             {
                 userInterfaceData.gameplayText.text = "[F]: Struggle";
             }
         }
-        else if (intTemp == 1)
+        else if (textType == 1)
         {
             bool foundDoor = true;
             if (person.itemInRange.interactable)
@@ -783,11 +783,11 @@ public class GameManager : MonoBehaviour
                 textPointer = 0;
             }
         }
-        else if (intTemp == 2)
+        else if (textType == 2)
         {
             userInterfaceData.gameplayText.text = "[F]: Eat";
         }
-        else if (intTemp == 3)
+        else if (textType == 3)
         {
             userInterfaceData.gameplayText.text = "[F]: Rub belly";
         }

@@ -1936,7 +1936,7 @@ public class Person : MonoBehaviour
         {
             GameManager.instance.InformationTextUpdateUI(this, 0, false);
         }
-        bool ds = false;
+        bool interacted = false;
         if (interactTimer <= 0)
         {
             if (!controlsDisable || body.belly.rub)
@@ -2000,7 +2000,7 @@ public class Person : MonoBehaviour
                             {
                                 inventory[holding].Pickup(this);
                             }
-                            ds = true;
+                            interacted = true;
                             itemInRange.Pickup(this, 1);
                         }
                         else if (itemInRange.CompareTag("Door"))
@@ -2013,7 +2013,7 @@ public class Person : MonoBehaviour
                                     addActive = true;
                                 }
                             }
-                            ds = true;
+                            interacted = true;
                             itemInRange.OpenDoorCoroutine(inventory[inventorySelection], false, this, addActive);
                         }
                     }
@@ -2030,7 +2030,7 @@ public class Person : MonoBehaviour
                                 {
                                     if (personData.person.inventory[inventorySelection] != null)
                                     {
-                                        ds = true;
+                                        interacted = true;
                                         personData.person.inventory[inventorySelection].Pickup(this, 1);
                                     }
                                 }
@@ -2040,7 +2040,7 @@ public class Person : MonoBehaviour
                                 {
                                     if (body.belly.HasSpaceForPrey(this, personData.person))
                                     {
-                                        ds = true;
+                                        interacted = true;
                                         IngestCoroutine();
                                     }
                                 }
@@ -2054,7 +2054,7 @@ public class Person : MonoBehaviour
                     {
                         if (inventory[inventorySelection] != null)
                         {
-                            ds = true;
+                            interacted = true;
                             inventory[inventorySelection].Pickup(this);
                         }
                     }
@@ -2073,7 +2073,7 @@ public class Person : MonoBehaviour
                                         inventory[1] = inventory[0];
                                         inventory[0] = null;
                                     }
-                                    ds = true;
+                                    interacted = true;
                                     IngestCoroutine(true);
                                 }
                             }
@@ -2111,7 +2111,7 @@ public class Person : MonoBehaviour
             }
             GameManager.instance.InventoryUpdateUI(this);
         }
-        if (ds)
+        if (interacted)
         {
             StartCoroutine(TimerDown(3, -1));
         }
@@ -2510,9 +2510,9 @@ public class Person : MonoBehaviour
             }
         }
     }
-    IEnumerator TimerDown(byte byteTemp, float timer)
+    IEnumerator TimerDown(byte timerType, float timer)
     {
-        if (byteTemp == 1)
+        if (timerType == 1)
         {
             grabTimer = timer;
             while (grabTimer > 0)
@@ -2525,7 +2525,7 @@ public class Person : MonoBehaviour
                 yield return null;
             }
         }
-        else if (byteTemp == 2)
+        else if (timerType == 2)
         {
             body.belly.belly_B = true;
             while (timer > 0)
@@ -2535,7 +2535,7 @@ public class Person : MonoBehaviour
             }
             body.belly.belly_B = false;
         }
-        else if (byteTemp == 3)
+        else if (timerType == 3)
         {
             if (timer <= 0)
             {
@@ -2638,13 +2638,13 @@ public class Person : MonoBehaviour
             }
         }
     }
-    public void EffectCoroutine(int intTemp, Person person = null)
+    public void EffectCoroutine(int effectType, Person person = null)
     {
-        StartCoroutine(Effect(intTemp, person));
+        StartCoroutine(Effect(effectType, person));
     }
-    public IEnumerator Effect(int intTemp, Person person)
+    public IEnumerator Effect(int effectType, Person person)
     {
-        if (intTemp == 0)
+        if (effectType == 0)
         {
             effectCallTimer = 0.8f;
             animator.SetTrigger(animator_FoundYouAsPred);
@@ -2667,7 +2667,7 @@ public class Person : MonoBehaviour
                 yield return null;
             }
         }
-        else if (intTemp == 4)
+        else if (effectType == 4)
         {
             StateChange();
             inEffect = true;
@@ -2714,7 +2714,7 @@ public class Person : MonoBehaviour
             inEffect = false;
             animator.SetBool(animator_Effect, false);
         }
-        else if (intTemp == -4)
+        else if (effectType == -4)
         {
             effectCallTimer = 0.8f;
             animator.SetTrigger(animator_Point);
@@ -2737,7 +2737,7 @@ public class Person : MonoBehaviour
             }
             sightTimer += 4;
         }
-        else if (intTemp == 88)
+        else if (effectType == 88)
         {
             if (!panic)
             {
@@ -2830,7 +2830,7 @@ public class Person : MonoBehaviour
             body.belly.struggles[9] = blendShape_StruggleLeft;
         }
     }
-    public void NewEventMove(int intTemp)
+    public void NewEventMove(int moveType)
     {
         if (footTimer > 0)
         {
@@ -2840,24 +2840,24 @@ public class Person : MonoBehaviour
         float volumeSet = 0.01f * (body.moveSoundMultiplier * 2);
         float distance = 16 * body.moveSoundMultiplier;
         AudioClip clip = null;
-        if (intTemp != 2)
+        if (moveType != 2)
         {
             clip = audios.footsteps[Random.Range(0, audios.footsteps.Length)];
         }
         //Run
-        if (intTemp == 1)
+        if (moveType == 1)
         {
             distance *= 2;
             volumeSet *= 4;
         }
         //Crouch
-        else if (intTemp == -1)
+        else if (moveType == -1)
         {
             distance *= 0.25f;
             volumeSet *= 0.25f;
         }
         //Holding Feet
-        else if (intTemp == 2)
+        else if (moveType == 2)
         {
             distance *= 1.6f;
             volumeSet *= 4;
@@ -2871,7 +2871,7 @@ public class Person : MonoBehaviour
         {
             distance *= 2;
             volumeSet *= 4;
-            if (intTemp < 2)
+            if (moveType < 2)
             {
                 audioSource[0].pitch = 0.84f;
             }
@@ -3616,32 +3616,32 @@ public class Person : MonoBehaviour
             direction = Random.Range(0, 4);
         }
         int smallChance = Random.Range(0, 101);
-        int structCounter = 0;
+        int struggleIndex = 0;
         if (direction == 0)
         {
-            structCounter = 0;
+            struggleIndex = 0;
         }
         else if (direction == 1)
         {
-            structCounter = 3;
+            struggleIndex = 3;
         }
         else if (direction == 3)
         {
-            structCounter = 6;
+            struggleIndex = 6;
         }
         else if (direction == 2)
         {
-            structCounter = 8;
+            struggleIndex = 8;
         }
 
         if (smallChance > 90 && prey.body.capacity > body.belly.capacity / 4)
         {
             if (smallChance > 90 && smallChance <= 98)
             {
-                structCounter++;
+                struggleIndex++;
                 if (direction == 1)
                 {
-                    structCounter += Random.Range(0, 2);
+                    struggleIndex += Random.Range(0, 2);
                 }
                 timerDownTemp *= 1.6f;
             }
@@ -3649,15 +3649,15 @@ public class Person : MonoBehaviour
             {
                 if (direction == 0)
                 {
-                    structCounter = Random.Range(0, 2) == 0 ? structCounter + 2 : 10;
+                    struggleIndex = Random.Range(0, 2) == 0 ? struggleIndex + 2 : 10;
                 }
                 else if (direction == 1)
                 {
-                    structCounter = 11;
+                    struggleIndex = 11;
                 }
                 else
                 {
-                    structCounter++;
+                    struggleIndex++;
                 }
                 if (Random.Range(0, 2) == 0)
                 {
@@ -3665,16 +3665,16 @@ public class Person : MonoBehaviour
                 }
             }
         }
-        if (structCounter <= 9)
+        if (struggleIndex <= 9)
         {
             int i = 9;
-            while (body.belly.struggles[structCounter][0] == -1 && i > 0)
+            while (body.belly.struggles[struggleIndex][0] == -1 && i > 0)
             {
                 i--;
-                structCounter++;
-                if (structCounter > 9)
+                struggleIndex++;
+                if (struggleIndex > 9)
                 {
-                    structCounter = 0;
+                    struggleIndex = 0;
                 }
             }
         }
@@ -3687,19 +3687,19 @@ public class Person : MonoBehaviour
         {
             amountTemp = 1;
         }
-        if (structCounter <= 9 && meshRenderer[0].GetBlendShapeWeight(body.belly.struggles[structCounter][0]) == 0)
+        if (struggleIndex <= 9 && meshRenderer[0].GetBlendShapeWeight(body.belly.struggles[struggleIndex][0]) == 0)
         {
-            BlendShapeLerpCoroutine(body.belly.struggles[structCounter], 0.2f, amountTemp, 0, 0.4f, 0);
+            BlendShapeLerpCoroutine(body.belly.struggles[struggleIndex], 0.2f, amountTemp, 0, 0.4f, 0);
             if (personName == PersonName.Tulpy)
             {
                 animator.SetTrigger(animator_StruggleTop);
             }
         }
-        else if (structCounter == 10)
+        else if (struggleIndex == 10)
         {
             animator.SetTrigger(animator_StruggleTop);
         }
-        else if (structCounter == 11)
+        else if (struggleIndex == 11)
         {
             animator.SetTrigger(animator_StruggleBottom);
         }
@@ -3711,7 +3711,7 @@ public class Person : MonoBehaviour
             BlendShapeLerpCoroutine(blendShape_Talk, 0.1f, 0.4f, 0, 0.4f, 0);
             GameManager.AudioManager(audios.reactions[Random.Range(0, audios.reactions.Length)], audioSource[1], 1, 24, this);
         }
-        if (structCounter == 2 || Random.Range(0, 16) == 0)
+        if (struggleIndex == 2 || Random.Range(0, 16) == 0)
         {
             AudioClip clip = prey.audios.struggles[Random.Range(0, prey.audios.struggles.Length)];
             GameManager.AudioManager(clip, prey.audioSource[0], 0.16f, 8, this);
