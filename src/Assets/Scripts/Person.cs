@@ -340,7 +340,7 @@ public class Person : MonoBehaviour
                     }
                     digestTimerMax = CalculateProcessAmount();
                     float timerAmount = digestTimerMax / timerSetPrevious;
-                    float newFoodPercentage = Mathf.Clamp((float)newFoodCapacity / (float)capacity, 0.2f, 0.4f);
+                    float newFoodPercentage = Mathf.Clamp((float)newFoodCapacity / capacity, 0.2f, 0.4f);
                     if (timerAmount != -1)
                     {
                         digestTimer *= timerAmount;
@@ -430,7 +430,7 @@ public class Person : MonoBehaviour
             }
             public float CheckTimeSet()
             {
-                float time = CHECK_TIME - CHECK_TIME * ((float)capacityCurrent / (float)capacity);
+                float time = CHECK_TIME - CHECK_TIME * ((float)capacityCurrent / capacity);
                 float timeRange = time * 0.8f;
                 time = Random.Range(time - timeRange, time + timeRange);
                 time = Mathf.Clamp(time, 8, 64);
@@ -440,7 +440,7 @@ public class Person : MonoBehaviour
             {
                 Component gameObject = null;
                 int chance = Random.Range(0, 101);
-                regurgitateChance = Mathf.RoundToInt(((float)capacityCurrent / ((float)capacity * 2)) * 100);
+                regurgitateChance = Mathf.RoundToInt(((float)capacityCurrent / (capacity * 2)) * 100);
                 regurgitateChance = Mathf.Clamp(regurgitateChance, 16, 40);
                 if (problemGreen)
                 {
@@ -473,7 +473,7 @@ public class Person : MonoBehaviour
                     bool removeFood = false;
                     if (listFood.Count > 0 && listPrey.Count > 0)
                     {
-                        int percentageFood = Mathf.RoundToInt(((float)foodAmount / (float)(preyAmount + capacity)) * 100);
+                        int percentageFood = Mathf.RoundToInt(((float)foodAmount / (preyAmount + capacity)) * 100);
                         if (problemGreen)
                         {
                             percentageFood *= 4;
@@ -2974,7 +2974,7 @@ public class Person : MonoBehaviour
         animator.SetBool(animator_Crouch, crouchActive);
         if (body.belly.transform)
         {
-            animator.SetFloat(animator_Fullness, ((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f));
+            animator.SetFloat(animator_Fullness, (meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f));
             float animator_BellyActionSet = 0;
             if (body.belly.gurgle && controlsDisable)
             {
@@ -3002,7 +3002,7 @@ public class Person : MonoBehaviour
             animator.SetFloat(animator_BellyAction, animator_BellyActionSet);
             if (body.belly.digestEffect && body.belly.digest)
             {
-                float fullWeight = (float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f;
+                float fullWeight = meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f;
                 var main = body.belly.digestEffect.main;
                 main.startSize = Mathf.Lerp(body.belly.digestEffectSize, body.belly.digestEffectSizeMax, fullWeight);
                 main.startSpeed = Mathf.Lerp(body.belly.digestEffectSpeed, body.belly.digestEffectSpeedMax, fullWeight);
@@ -3079,7 +3079,7 @@ public class Person : MonoBehaviour
     {
         void SetBulge(out float bulgeAmount, out float timeLerpTemp)
         {
-            bulgeAmount = amount - ((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f);
+            bulgeAmount = amount - (meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f);
             bulgeAmount *= 2;
             if (bulgeAmount > 1)
             {
@@ -3287,7 +3287,7 @@ public class Person : MonoBehaviour
                 {
                     Person personTemp = personData.person;
                     DigestionCoroutine(0.1f);
-                    float amount = Mathf.Clamp01(((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f) * 2);
+                    float amount = Mathf.Clamp01((meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f) * 2);
                     BlendShapeLerpCoroutine(blendShape_Full_2, 1.6f, amount, 24, 8);
                     StartCoroutine(TimerDown(2, PATROLDESTINATIONTIMER));
                     while (body.belly.digest)
@@ -3453,7 +3453,7 @@ public class Person : MonoBehaviour
                         float timerDownTempBalance = timerDownTemp;
                         if ((body.belly.problemCrazy && body.belly.digestTimer / body.belly.digestTimerMax < 0.8f) || animator.GetBool(animator_Vibrate))
                         {
-                            float rangedProblem = (float)body.belly.capacityCurrent / (float)body.belly.capacity * 8;
+                            float rangedProblem = (float)body.belly.capacityCurrent / body.belly.capacity * 8;
                             if (rangedProblem < 2)
                             {
                                 rangedProblem = 2;
@@ -3597,12 +3597,11 @@ public class Person : MonoBehaviour
         {
             body.belly.gurgleActiveTimer = 0.8f;
         }
-        float plusHeightTimerTemp = (float)prey.body.capacity / ((float)body.belly.capacity * 0.8f);
-        if (plusHeightTimerTemp < 0.2f)
+        float timerDownTemp = prey.body.capacity / (body.belly.capacity * 0.8f);
+        if (timerDownTemp < 0.2f)
         {
-            plusHeightTimerTemp = 0.2f;
+            timerDownTemp = 0.2f;
         }
-        float timerDownTemp = plusHeightTimerTemp;
         timerDownTemp -= body.belly.strength * timerDownTemp;
         if (prey.player)
         {
@@ -3678,7 +3677,7 @@ public class Person : MonoBehaviour
                 }
             }
         }
-        float amountTemp = ((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f) * 1.6f;
+        float amountTemp = (meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f) * 1.6f;
         if (amountTemp < 0.16f)
         {
             amountTemp = 0.16f;
@@ -3744,7 +3743,7 @@ public class Person : MonoBehaviour
         float timer2 = 0;
         float lerpTime = 0.05f;
         float timerBellySound = 0;
-        float fullness = (float)meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f;
+        float fullness = meshRenderer[0].GetBlendShapeWeight(blendShape_Full[0]) * 0.01f;
         float fullnessLerp = fullness > 0.04f ? fullness - 0.04f : fullness + 0.04f;
         if (personName == PersonName.Ligeska)
         {
@@ -3922,8 +3921,8 @@ public class Person : MonoBehaviour
             gainsFromFood /= 4;
             gainsFromPrey /= 4;
         }
-        float gainsBody = ((gainsFromFood / 4) + gainsFromPrey) / (float)body.capacity * 0.6f;
-        float gainsBody2 = (gainsFromFood + (gainsFromPrey / 4)) / (float)body.capacity * 0.4f;
+        float gainsBody = ((gainsFromFood / 4) + gainsFromPrey) / body.capacity * 0.6f;
+        float gainsBody2 = (gainsFromFood + (gainsFromPrey / 4)) / body.capacity * 0.4f;
         if (gainsBody > 40)
         {
             gainsBody = 40;
@@ -3936,7 +3935,7 @@ public class Person : MonoBehaviour
         {
             personData.SetPerson(null);
         }
-        float timerMax = (8 * ((float)body.belly.capacityCurrent / (float)body.belly.capacity)) + 8;
+        float timerMax = (8 * ((float)body.belly.capacityCurrent / body.belly.capacity)) + 8;
         for (int i = body.belly.contains.Count - 1; i >= 0; i--)
         {
             body.belly.Digest(body.belly.contains[i]);
@@ -3958,7 +3957,7 @@ public class Person : MonoBehaviour
             if (!set1 && timer <= timerMax * 0.8f)
             {
                 set1 = true;
-                float preyPercentage = gainsFromPrey / (float)body.belly.capacity;
+                float preyPercentage = gainsFromPrey / body.belly.capacity;
                 if (bellyFullAmount >= 30 && preyPercentage > 0.3f)
                 {
                     BlendShapeLerpCoroutine(blendShape_ImprintsDigestion, timer * 0.4f, 1, 0, timer * 0.4f);
@@ -3971,8 +3970,8 @@ public class Person : MonoBehaviour
             else if (!set2 && timer <= timerMax * 0.5f)
             {
                 set2 = true;
-                BlendShapeLerpCoroutine(blendShape_Good_Fat, timerMax * 0.5f, (((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Good_Fat[0]) * 0.01f) + gainsBody));
-                BlendShapeLerpCoroutine(blendShape_Fat, timerMax * 0.5f, (((float)meshRenderer[0].GetBlendShapeWeight(blendShape_Fat[0]) * 0.01f) + gainsBody2));
+                BlendShapeLerpCoroutine(blendShape_Good_Fat, timerMax * 0.5f, ((meshRenderer[0].GetBlendShapeWeight(blendShape_Good_Fat[0]) * 0.01f) + gainsBody));
+                BlendShapeLerpCoroutine(blendShape_Fat, timerMax * 0.5f, ((meshRenderer[0].GetBlendShapeWeight(blendShape_Fat[0]) * 0.01f) + gainsBody2));
             }
 
             if (!audioSource[2].isPlaying)
@@ -3987,7 +3986,7 @@ public class Person : MonoBehaviour
         audioSource[2].Stop();
         if (!PredatorApex || GameManager.hard)
         {
-            body.belly.energyGain += ((gainsFromFood / 2) + gainsFromPrey) / (float)body.capacity * 0.5f;
+            body.belly.energyGain += ((gainsFromFood / 2) + gainsFromPrey) / body.capacity * 0.5f;
             if (body.belly.energyGain > 0.24f)
             {
                 body.belly.energyGain = 0.24f;
@@ -4003,7 +4002,7 @@ public class Person : MonoBehaviour
         {
             body.belly.hungerTimer += 64;
         }
-        body.belly.hungerTimer += ((gainsFromFood * foodAmountTemp) + (gainsFromPrey * preyAmountTemp)) / (float)body.capacity * 100;
+        body.belly.hungerTimer += ((gainsFromFood * foodAmountTemp) + (gainsFromPrey * preyAmountTemp)) / body.capacity * 100;
         body.belly.ProcessingComplete();
         body.belly.physics.enabled = false;
         body.belly.digestEffect.Stop();
