@@ -240,7 +240,7 @@ public class Person : MonoBehaviour
             [HideInInspector] public float hungerTimer = 0;
             [HideInInspector] public float hungerNoiseTimer;
             [HideInInspector] public float energyGain;
-            [HideInInspector] public float energyTimer = 32;
+            [HideInInspector] public float energyTimer = ENERGY_TIME;
             [HideInInspector] public float capacityBulgeAmount;
             [HideInInspector] public float digestEffectSpeed;
             [HideInInspector] public float digestEffectSize;
@@ -2063,7 +2063,7 @@ public class Person : MonoBehaviour
                         if (body.belly.transform != null && inventorySelection == 2)
                         {
                             int holding = HasFood();
-                            if (holding != -1 && body.belly.contains.Count < 2 && body.belly.hungerTimer < 480)
+                            if (holding != -1 && body.belly.contains.Count < 2 && body.belly.hungerTimer < Body.Belly.FULL_TIME)
                             {
                                 GameManager.instance.InformationTextUpdateUI(this, 2, false);
                                 if (interact.pressed)
@@ -3575,7 +3575,7 @@ public class Person : MonoBehaviour
             }
             else
             {
-                float timer = 16;
+                float timer = Body.Belly.HUNGER_NOISE_TIME;
                 float rangeMax = timer * 0.8f;
                 body.belly.hungerNoiseTimer = Random.Range(timer - rangeMax, timer + rangeMax);
                 GameManager.AudioManager(audios.bellyHungers[Random.Range(0, audios.bellyHungers.Length)], audioSource[2], 0.2f, 16 * SoundPredatorMultiplier, this);
@@ -3688,7 +3688,7 @@ public class Person : MonoBehaviour
         }
         if (struggleIndex <= 9 && meshRenderer[0].GetBlendShapeWeight(body.belly.struggles[struggleIndex][0]) == 0)
         {
-            BlendShapeLerpCoroutine(body.belly.struggles[struggleIndex], 0.2f, amountTemp, 0, 0.4f, 0);
+            BlendShapeLerpCoroutine(body.belly.struggles[struggleIndex], Body.Belly.PUSH_TIME, amountTemp, 0, Body.Belly.RECOVER_TIME, 0);
             if (personName == PersonName.Tulpy)
             {
                 animator.SetTrigger(animator_StruggleTop);
