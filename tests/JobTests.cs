@@ -1,4 +1,4 @@
-// One test for each job in shared/JOBS.md, played through the example's scenes and commands.
+// One test for each job the game offers, played through the example's scenes and commands.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -7,7 +7,7 @@ using Xunit;
 public class JobTests
 {
     [Fact]
-    public void J01_BootLoadsTheSaveAndShowsTheMenu()
+    public void BootLoadsTheSaveAndShowsTheMenu()
     {
         Play.Start(1, false, "sensitivity=80", "predator_2_cleared_amount=3");
         Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
@@ -20,7 +20,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J02_StartingARoundBuildsTheSchoolAndSpawnsPeople()
+    public void StartingARoundBuildsTheSchoolAndSpawnsPeople()
     {
         Game game = Play.Round();
         Assert.True(Play.Shown(game, "screen: Loading"));
@@ -55,7 +55,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J03_ThePlayerWalksRunsCrouchesAndTurns()
+    public void ThePlayerWalksRunsCrouchesAndTurns()
     {
         Game game = Play.Round(1);
         game.Wait(1);
@@ -83,7 +83,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J03_TouchButtonsCrouchAndShowTheirState()
+    public void TouchButtonsCrouchAndShowTheirState()
     {
         Game game = Play.Start(1, true);
         game.Command("click LoadSceneClick 1");
@@ -103,7 +103,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J04_HandsPickUpSwitchAndDrop()
+    public void HandsPickUpSwitchAndDrop()
     {
         Game game = Play.Round(1);
         game.Wait(1.5f);
@@ -140,7 +140,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J05_TheMatchingKeyOpensItsDoorAndEnoughDoorsBringTheExitKey()
+    public void TheMatchingKeyOpensItsDoorAndEnoughDoorsBringTheExitKey()
     {
         Game game = Play.Round(1);
         game.Wait(1.5f);
@@ -175,7 +175,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J06_ReachingTheFinishEscapesRecordsProgressAndSaves()
+    public void ReachingTheFinishEscapesRecordsProgressAndSaves()
     {
         Game game = Play.Round(1);
         game.Wait(1.5f);
@@ -194,7 +194,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J07_APredatorIdlesPatrolsSeesChasesAndSwallows()
+    public void APredatorIdlesPatrolsSeesChasesAndSwallows()
     {
         Game game = Play.Round(1);
         Person predator = Play.Predator;
@@ -218,7 +218,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J08_TheEatenPlayerStrugglesAndIsThrownUpOrDigested()
+    public void TheEatenPlayerStrugglesAndIsThrownUpOrDigested()
     {
         Game game = Play.Round(1);
         Play.Caught(game);
@@ -251,7 +251,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J09_APredatorDigestsGainsWeightAndVomitsKeysAndBones()
+    public void APredatorDigestsGainsWeightAndVomitsKeysAndBones()
     {
         Game game = Play.Round(5);
         game.Wait(1.5f);
@@ -288,7 +288,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_APlayerWithABellyEatsAStudentAndFoodAndRubsTheBelly()
+    public void APlayerWithABellyEatsAStudentAndFoodAndRubsTheBelly()
     {
         Game game = Play.Round(1, "playerIndex 1", "predatorIndex 3");
         Person player = Play.Player;
@@ -326,7 +326,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J11_PauseStopsTimeShowsTipsAndSettingsAndReturnsToTheMenu()
+    public void PauseStopsTimeShowsTipsAndSettingsAndReturnsToTheMenu()
     {
         Game game = Play.Round(1);
         game.Wait(1.5f);
@@ -357,7 +357,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J12_AKeyMarkerShowsAfterThreeMinutesWithoutAKeyAndHidesNearby()
+    public void AKeyMarkerShowsAfterThreeMinutesWithoutAKeyAndHidesNearby()
     {
         Game game = Play.Round(1);
         GameObject marker = Play.Scene.keyRenderer;
@@ -376,7 +376,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J13_BellsRingUntilLunchTimeAndTheModesChangeTheRound()
+    public void BellsRingUntilLunchTimeAndTheModesChangeTheRound()
     {
         Game game = Play.Round(1, "predatorIndex 88");
         Assert.Equal(2, Play.Scene.predators.Count);
@@ -400,7 +400,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J14_FootstepsCarryByGaitAndAlertAPredator()
+    public void FootstepsCarryByGaitAndAlertAPredator()
     {
         Game game = Play.Round(1);
         Person predator = Play.Predator;
@@ -429,7 +429,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J15_SettingsAndProgressAreSavedLoadedAndDeleted()
+    public void SettingsAndProgressAreSavedLoadedAndDeleted()
     {
         Game game = Play.Start();
         game.Command("set playerIndex 2");
@@ -456,7 +456,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J16_StudentsWanderPanicAndBellaTakesFood()
+    public void StudentsWanderPanicAndBellaTakesFood()
     {
         Game game = Play.Round(3);
         game.Wait(1.5f);
@@ -481,7 +481,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J17_AnimationExtrasSwingAndPlayTheHoldingSound()
+    public void AnimationExtrasSwingAndPlayTheHoldingSound()
     {
         Game game = Play.Round(1, "predatorIndex 4");
         Person ligeska = Play.Predator;
