@@ -704,7 +704,7 @@ public class GameManager : MonoBehaviour
             process,
             userInterfaceData.itemUIImage[2].rectTransform.localScale.z);
 
-            float percent = (person.body.belly.hungerTimer / 480f);
+            float percent = (person.body.belly.hungerTimer / Person.Body.Belly.FULL_TIME);
             percent = Mathf.Clamp01(percent) * 100;
             percent = Mathf.Ceil(percent);
             userInterfaceData.itemUIText[2].text = percent + "%";
